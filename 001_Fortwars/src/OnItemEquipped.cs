@@ -1,0 +1,5 @@
+using Sandbox.Events;
+
+namespace Fortwars;
+
+public record OnItemEquipped : IGameEvent;

@@ -1,0 +1,9 @@
+using Sandbox.Events;
+
+namespace Fortwars;
+
+/// <summary>
+/// Punting an object
+/// </summary>
+/// <param name="player"></param>
+public record OnPunt(PlayerController player) : IGameEvent;
