@@ -40,6 +40,30 @@ public sealed class AFKChecker : Component
         timeSinceLastMovement = 0f;
     }
 
+    protected override void OnUpdate()
+    {
+        if ( IsProxy || !PlayerController.IsValid() ) return;
+
+        // Looking around by more than the threshold (degrees, pitch plus yaw) counts as activity.
+        var angles = PlayerController.EyeAngles;
+        if ( MathF.Abs( angles.pitch - lastEyeAngles.pitch ) + MathF.Abs( angles.yaw - lastEyeAngles.yaw ) > AFK_RETURN_INPUT_THRESHOLD )
+        {
+            lastEyeAngles = angles;
+            timeSinceLastMovement = 0f;
+            IsAFK = false;
+            hasBeenKilledForAFK = false;
+        }
+
+        if ( timeSinceLastMovement < AFK_TIME_THRESHOLD ) return;
+        IsAFK = true;
+
+        // Respawned once per idle spell.
+        if ( hasBeenKilledForAFK ) return;
+        hasBeenKilledForAFK = true;
+        timeSinceAFKKill = 0f;
+        TriggerRespawn();
+    }
+
     private void TriggerRespawn()
     {
         if (!PlayerController.IsValid()) return;

@@ -51,6 +51,9 @@ public partial class CustomCrosshair : PanelComponent
 
 	protected override void OnFixedUpdate()
 	{
+		// The hit marker shows for a fifth of a second.
+		if ( IsVisible && TimeSinceShow > 0.2f ) { IsVisible = false; StateHasChanged(); }
+
 		if ( !UseDynamicLineOffset && !UseDynamicPosition )
 			return;
 

@@ -23,4 +23,15 @@ public sealed class FadeAfter : Component
 		// Lifetime is counted from start, not from awake.
 		timeSinceStart = 0f;
 	}
+
+	protected override void OnUpdate()
+	{
+		if ( timeSinceStart < Time ) return;
+
+		// Fades from opaque to clear over FadeTime, then the object goes.
+		var alpha = 1f - (timeSinceStart - Time) / FadeTime;
+		if ( modelRenderer.IsValid() ) modelRenderer.Tint = modelRenderer.Tint.WithAlpha( alpha );
+		if ( decalRenderer.IsValid() ) decalRenderer.ColorTint = decalRenderer.ColorTint.WithAlpha( alpha );
+		if ( alpha <= 0f ) GameObject.Destroy();
+	}
 }

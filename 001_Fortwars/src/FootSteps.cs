@@ -3,6 +3,7 @@ using Sandbox;
 namespace Fortwars;
 public sealed partial class Footsteps : Component {
 	[Property] SkinnedModelRenderer Source { get; set; }
+	[Property] SoundEvent StepSound { get; set; }
 
 	TimeSince timeSinceStep;
 
@@ -20,5 +21,13 @@ public sealed partial class Footsteps : Component {
 		if ( Source is null ) return;
 
 		Source.OnFootstepEvent -= OnEvent;
+	}
+
+	void OnEvent( SceneModel.FootstepEvent e )
+	{
+		// At most one step sound every 0.2 seconds, whichever foot fires.
+		if ( timeSinceStep < 0.2f ) return;
+		timeSinceStep = 0;
+		Sound.Play( StepSound, e.Transform.Position );
 	}
 }

@@ -34,6 +34,18 @@ public sealed class GrenadeObject : Component, Component.ICollisionListener
 		CanCook = !StartCookOnColision;
 	}
 
+	protected override void OnUpdate()
+	{
+		// The owner runs the fuse: while cooking, CookTime follows the time since the throw, and
+		// the grenade blows up once when it reaches CookSpeed seconds.
+		if ( IsProxy || BlownUp || !CanCook )
+			return;
+
+		CookTime = Throw;
+		if ( CookTime >= CookSpeed )
+			BlowUp();
+	}
+
 	void Component.ICollisionListener.OnCollisionStart( Collision collision )
 	{
 		if(StartCookOnColision)

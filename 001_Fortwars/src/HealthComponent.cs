@@ -99,6 +99,14 @@ public sealed class HealthComponent : Component, Component.IFixedUpdateSubscribe
 		_vignette.Color = Color.Transparent;
 	}
 
+	protected override void OnUpdate()
+	{
+		if ( IsProxy ) return;
+		if ( HasSpawnProtection && _spawnProtectionStart > _spawnProtectionDuration ) BreakSpawnProtection();
+		// The red damage flash fades back to clear.
+		if ( _vignette.IsValid() ) _vignette.Color = Color.Lerp( _vignette.Color, Color.Transparent, Time.Delta * 2f );
+	}
+
 	[ConCmd( "kill" )]
 	public static void Kill()
 	{

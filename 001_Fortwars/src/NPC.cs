@@ -113,6 +113,49 @@ namespace Fortwars
 			nextIdleSoundTime = Game.Random.Float(10f, 20f);
 		}
 
+		protected override void OnUpdate()
+		{
+			// The host drives every NPC; clients only see the synced state.
+			if (!Networking.IsHost || IsDead) return;
+
+			// Taking damage widens the chase range for a few seconds.
+			var chaseDistance = timeSinceDamage < 5f ? ChaseDistance * BaseChaseDistanceMultiplier : ChaseDistance;
+			if (Behavior != NPCBehavior.Idle)
+				Behavior = NearPlayer(chaseDistance) ? NPCBehavior.ChasePlayer : NPCBehavior.Wander;
+
+			if (Behavior == NPCBehavior.Wander && lastWanderUpdate > WanderUpdateInterval)
+			{
+				lastWanderUpdate = 0f;
+				var point = Scene.NavMesh.GetRandomPoint(WorldPosition, WanderSpeed * WanderUpdateInterval);
+				if (point.HasValue) MoveTo(point.Value);
+			}
+			else if (Behavior == NPCBehavior.ChasePlayer)
+			{
+				MoveToPlayer();
+				var player = NearestPlayer();
+				if (player.IsValid() && player.WorldPosition.Distance(WorldPosition) < AttackDistance && lastFired > AttackFireRate)
+				{
+					lastFired = 0f;
+					BroadcastAttack();
+					BroadcastAttackSound();
+					player.HealthComponent?.TakeDamage(GameObject, AttackDamage, player.WorldPosition);
+				}
+			}
+
+			if (lastIdleSound > nextIdleSoundTime)
+			{
+				lastIdleSound = 0f;
+				nextIdleSoundTime = Game.Random.Float(10f, 20f);
+				BroadcastAttackSound();
+			}
+
+			if (!Agent.IsValid()) return;
+			Agent.MaxSpeed = Behavior == NPCBehavior.ChasePlayer ? ChaseSpeed : WanderSpeed;
+			Velocity = Agent.Velocity;
+			WishVelocity = Agent.WishVelocity;
+			IsMoving = Velocity.Length > 1f;
+		}
+
 		[Rpc.Broadcast]
 		public void BroadcastAttack()
 		{

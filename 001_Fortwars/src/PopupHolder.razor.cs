@@ -29,7 +29,7 @@ public class PopupHolder : PanelComponent
 	/// Runs on every client, each building its own popup locally; time is in seconds.
 	/// </summary>
 	[Rpc.Broadcast( NetFlags.Reliable )]
-	public static void BroadcastPopup( string title, int time)
+	public static void BroadcastPopup( string title, int time = 5)
 	{
 		AddPopup( new Popup()
 		{

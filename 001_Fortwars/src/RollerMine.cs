@@ -56,6 +56,14 @@ public sealed class RollerMine : Component, Component.ICollisionListener,
 		{
 			ResetPosition();
 		}
+
+		// A moment after a reset the ball is set moving again, from rest.
+		if ( waitingToSetDynamic && timeSinceReset > 0.1f && pendingDynamicObject.IsValid() && Rigidbody.IsValid() )
+		{
+			waitingToSetDynamic = false;
+			Rigidbody.Velocity = Vector3.Zero;
+			Rigidbody.MotionEnabled = true;
+		}
 	}
 
 	void IGameEventHandler<OnThrow>.OnGameEvent( OnThrow args )

@@ -18,6 +18,11 @@ public partial class Scoreboard : Panel
 	/// </summary>
 	protected override int BuildHash()
 	{
+		if ( _lastPingUpdate > 1f )
+		{
+			_cachedPingHash = Connection.All.Aggregate( 0, ( hash, c ) => HashCode.Combine( hash, (int)c.Ping ) );
+			_lastPingUpdate = 0;
+		}
 		var networkHash = HashCode.Combine( Connection.All.Count, _cachedPingHash );
 		return networkHash;
 	}

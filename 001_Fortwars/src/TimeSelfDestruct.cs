@@ -14,4 +14,8 @@ public sealed class TimeSelfDestruct : Component
     {
         timeUntilDie = Seconds;
     }
+    protected override void OnUpdate()
+    {
+        if ( timeUntilDie ) GameObject.Destroy();
+    }
 }

@@ -51,6 +51,7 @@ public sealed partial class ZombieSurvival : Gamemode
 	[Property] public float ZombieScaling { get; set; } = 1.5f;
 
 	[Property] public GameObject ZombiePrefab { get; set; }
+	[Property] public float ZombieSpawnInterval { get; set; } = 2f;
 
 	private List<GameObject> _activeZombies = new();
 
@@ -295,6 +296,20 @@ public sealed partial class ZombieSurvival : Gamemode
 		
 		PopupHolder.BroadcastPopup( $"Time's up! You survived {CurrentWave} waves!", 10 );
 		gameSystem.State = GameSystem.GameState.Ending;
+	}
+
+	private void UpdateZombieSpawning()
+	{
+		// One zombie per interval until the wave's count is out; a spawn that fails (no prefab,
+		// no living player, no spot) is retried at the next interval.
+		if ( _zombiesToSpawn <= 0 || _lastZombieSpawn < ZombieSpawnInterval )
+			return;
+
+		_lastZombieSpawn = 0;
+		var before = _activeZombies.Count;
+		SpawnZombie();
+		if ( _activeZombies.Count > before )
+			_zombiesToSpawn--;
 	}
 
 	private void SpawnZombie()

@@ -55,3 +55,39 @@ public enum StateEvent
 	[System.ComponentModel.Description( "Awarded in intervals during capture." )]
 	PointProgress,
 }
+
+/// <summary>
+/// The mode's round state. Setting Stage to a new value tells every <see cref="IStateStage"/> in the
+/// scene.
+/// </summary>
+public class State : Component
+{
+	/// <summary> The enabled state of the active scene. </summary>
+	public static State Current => Game.ActiveScene?.GetAllComponents<State>().FirstOrDefault();
+
+	/// <summary> Equipment IDs this state keeps out of loadouts. </summary>
+	[Property] public List<string> DisallowedEquipment { get; set; } = new();
+
+	private StateStage _stage;
+
+	[Sync]
+	public StateStage Stage
+	{
+		get => _stage;
+		set
+		{
+			if ( _stage == value ) return;
+			_stage = value;
+
+			if ( Scene is not { } scene ) return;
+			foreach ( var listener in scene.GetAllComponents<IStateStage>().ToList() )
+				listener.OnStateStageChanged( this, value );
+		}
+	}
+
+	/// <summary> True for a registered entry this state does not keep out. </summary>
+	public bool AllowLoadoutEquip( string id )
+	{
+		return Equipment.TryGetEntryFromID( id, out _ ) && DisallowedEquipment?.Contains( id ) is not true;
+	}
+}

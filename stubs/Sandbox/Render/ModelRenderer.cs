@@ -1,0 +1,72 @@
+// Stand-in for the engine's model renderers and scene model: they keep their state and draw nothing.
+namespace Sandbox;
+
+public class ModelRenderer : Component
+{
+	[Property] public Model Model { get; set; }
+	[Property] public Color Tint { get; set; } = Color.White;
+}
+
+public class SkinnedModelRenderer : ModelRenderer
+{
+	/// <summary>Animation parameters by name, as last set.</summary>
+	public Dictionary<string, object> Parameters { get; } = new();
+	/// <summary>Attachment points relative to this renderer; the host fills them.</summary>
+	public Dictionary<string, global::Transform> Attachments { get; } = new();
+
+	SceneModel sceneModel;
+	public SceneModel SceneModel => sceneModel ??= new SceneModel( this );
+
+	public Action<SceneModel.FootstepEvent> OnFootstepEvent { get; set; }
+
+	public void Set( string name, bool value ) => Parameters[name] = value;
+	public void Set( string name, float value ) => Parameters[name] = value;
+	public void Set( string name, int value ) => Parameters[name] = value;
+	public void Set( string name, Vector3 value ) => Parameters[name] = value;
+	public void Set( string name, Rotation value ) => Parameters[name] = value;
+
+	/// <summary>World transform of the named attachment, or null when there is none.</summary>
+	public global::Transform? GetAttachment( string name ) =>
+		Attachments.TryGetValue( name, out var local ) ? WorldTransform.ToWorld( local ) : null;
+}
+
+/// <summary>The renderer's model instance in the render world.</summary>
+public class SceneModel : IValid
+{
+	readonly SkinnedModelRenderer renderer;
+	readonly Dictionary<int, global::Transform> bones = new();
+
+	internal SceneModel( SkinnedModelRenderer renderer ) => this.renderer = renderer;
+
+	public bool IsValid => renderer.IsValid();
+	public RenderAttributes Attributes { get; } = new();
+
+	/// <summary>The bone's last set transform, else the renderer's.</summary>
+	public global::Transform GetBoneWorldTransform( int bone ) => bones.TryGetValue( bone, out var t ) ? t : renderer.WorldTransform;
+	public void SetBoneWorldTransform( int bone, global::Transform transform ) => bones[bone] = transform;
+
+	public struct FootstepEvent
+	{
+		public global::Transform Transform;
+		public int FootId;
+		public float Volume;
+	}
+
+	public enum AnimTagStatus { Start, Fired, End }
+
+	public struct AnimTagEvent
+	{
+		public string Name;
+		public AnimTagStatus Status;
+	}
+}
+
+/// <summary>Named shader values.</summary>
+public class RenderAttributes
+{
+	public Dictionary<string, object> Values { get; } = new();
+
+	public void Set( string name, bool value ) => Values[name] = value;
+	public void Set( string name, float value ) => Values[name] = value;
+	public void Set( string name, Vector3 value ) => Values[name] = value;
+}
