@@ -7,7 +7,6 @@ public enum SyncFlags
 	None = 0,
 	FromHost = 1,
 	Query = 2,
-	Interpolate = 4,
 }
 
 [Flags]
@@ -16,8 +15,6 @@ public enum NetFlags
 	None = 0,
 	Reliable = 1,
 	Unreliable = 2,
-	HostOnly = 4,
-	OwnerOnly = 8,
 }
 
 public enum OwnerTransfer

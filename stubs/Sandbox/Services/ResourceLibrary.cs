@@ -7,7 +7,7 @@ using System.Text.Json.Serialization;
 namespace Sandbox;
 
 /// <summary>
-/// Loads every file under Assets/ whose extension belongs to a GameResource class ([AssetType]) as JSON,
+/// Loads every file under the output's Assets folders whose extension belongs to a GameResource class ([AssetType]) as JSON,
 /// matching property names case-insensitively. A property typed as a resource is given as a path
 /// (another asset, or a placeholder for sounds, textures, models, scenes and prefab files); a GameObject
 /// property is given as a prefab path. Other paths asked for by a placeholder type give a placeholder.
@@ -71,10 +71,14 @@ public static class ResourceLibrary
 			if ( !string.IsNullOrEmpty( ext ) && loadedExtensions.Add( ext ) ) types[ext] = t;
 		}
 
-		var root = Path.Combine( AppContext.BaseDirectory, "Assets" );
-		if ( types.Count == 0 || !Directory.Exists( root ) ) return;
+		if ( types.Count == 0 ) return;
+
+		// The output's Assets folder, and those one level down (a part's own Assets kept under its folder name).
+		var roots = Directory.GetDirectories( AppContext.BaseDirectory ).SelectMany( d => Directory.GetDirectories( d, "Assets" ) )
+			.Prepend( Path.Combine( AppContext.BaseDirectory, "Assets" ) ).Where( Directory.Exists );
 
 		var files = new List<(GameResource, string)>();
+		foreach ( var root in roots )
 		foreach ( var file in Directory.EnumerateFiles( root, "*", SearchOption.AllDirectories ) )
 		{
 			if ( !types.TryGetValue( Path.GetExtension( file ).TrimStart( '.' ), out var type ) ) continue;

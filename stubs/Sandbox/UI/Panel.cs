@@ -164,8 +164,10 @@ public class Panel : IValid
 
 	internal object Attribute( string name ) => Attributes.GetValueOrDefault( name ) ?? RootAttributes.GetValueOrDefault( name );
 
+	/// <summary>A parent's rebuild hands its attributes on again, so the child rebuilds with them.</summary>
 	internal void ParametersSet()
 	{
+		dirty = true;
 		try { OnParametersSet(); }
 		catch ( Exception e ) { RenderTreeBuilder.Report( this, e ); }
 	}

@@ -14,13 +14,14 @@ public static class UiHost
 		return text.ToString();
 	}
 
-	/// <summary>Runs the click handler of the first shown element whose own text is (else contains) the given text, or of its nearest ancestor that has one.</summary>
+	/// <summary>Runs the click handler of the first shown element whose own text is (exactly, else in any case, else contains) the given text, or of its nearest ancestor that has one.</summary>
 	public static bool Click( Scene scene, string text )
 	{
 		text = text?.Trim();
 		if ( string.IsNullOrEmpty( text ) ) return false;
 		var shown = Refresh( scene ).SelectMany( c => Shown( c.Panel ) ).ToList();
-		var hit = shown.FirstOrDefault( p => string.Equals( p.ShownText, text, StringComparison.OrdinalIgnoreCase ) )
+		var hit = shown.FirstOrDefault( p => p.ShownText == text )
+			?? shown.FirstOrDefault( p => string.Equals( p.ShownText, text, StringComparison.OrdinalIgnoreCase ) )
 			?? shown.FirstOrDefault( p => p.ShownText.Contains( text, StringComparison.OrdinalIgnoreCase ) );
 		for ( var p = hit; p != null; p = p.Parent )
 			if ( p.Click() ) return true;
