@@ -62,6 +62,8 @@ public sealed class AFKChecker : Component
         hasBeenKilledForAFK = true;
         timeSinceAFKKill = 0f;
         TriggerRespawn();
+        // The respawn turns the player to the spawn's facing, which is no return from AFK.
+        lastEyeAngles = PlayerController.EyeAngles;
     }
 
     private void TriggerRespawn()

@@ -145,6 +145,13 @@ public sealed class FortwarsMode : Gamemode
 		return base.GetStateText();
 	}
 	
+	public override void OnWaiting()
+	{
+		// A round sent back to waiting starts over from the build phase.
+		CurrentPlayingState = PlayingState.None;
+		base.OnWaiting();
+	}
+
 	public override void OnPlaying()
 	{
 		if ( !IsHost ) return;

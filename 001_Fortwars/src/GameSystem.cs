@@ -245,7 +245,10 @@ public sealed class GameSystem : Component, Component.INetworkListener
 		}
 	}
 
-	public Team GetBalancedTeamForNewPlayer() => PlayingTeams.OrderBy( x => GetTeamPlayers( x ).Count() ).First();
+	/// <summary>
+	/// The smallest team, not counting players who are respawning: they are the ones coming in.
+	/// </summary>
+	public Team GetBalancedTeamForNewPlayer() => PlayingTeams.OrderBy( x => GetTeamPlayers( x ).Count( p => !p.IsRespawning ) ).First();
 
 	/// <summary>
 	/// Goes back to Waiting when fewer players remain than the mode needs to start.

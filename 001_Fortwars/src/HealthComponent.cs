@@ -48,7 +48,7 @@ public sealed class HealthComponent : Component, Component.IFixedUpdateSubscribe
 	{
 		if ( IsDead || Invulnerable ) return;
 		if ( GodMode.IsValid() ) return;
-		var player = PlayerController.Local;
+		var player = Components.Get<PlayerController>();
 
 		if ( Health - damage <= 0 )
 		{
@@ -67,7 +67,7 @@ public sealed class HealthComponent : Component, Component.IFixedUpdateSubscribe
 
 		GameEvent.Dispatch( GameObject, new DamageEvent( damage, Attacker, GameObject, HitPos, normal ) );
 
-		player.EyeAngles = player.EyeAngles + new Angles( Game.Random.Float() < 0.5f? -1f * damage / 10 : 1f * damage / 10, Game.Random.Float() < 0.5f ? -1f * damage / 10 : 1f * damage / 10, 0 );
+		if ( player.IsValid() ) player.EyeAngles = player.EyeAngles + new Angles( Game.Random.Float() < 0.5f? -1f * damage / 10 : 1f * damage / 10, Game.Random.Float() < 0.5f ? -1f * damage / 10 : 1f * damage / 10, 0 );
 
 		if ( _vignette.IsValid() && damage >= 1 ) _vignette.Color = Color.Red;
 	}
@@ -101,8 +101,9 @@ public sealed class HealthComponent : Component, Component.IFixedUpdateSubscribe
 
 	protected override void OnUpdate()
 	{
-		if ( IsProxy ) return;
+		// Ended where GiveSpawnProtection ran, which for another connection's player is this process.
 		if ( HasSpawnProtection && _spawnProtectionStart > _spawnProtectionDuration ) BreakSpawnProtection();
+		if ( IsProxy ) return;
 		// The red damage flash fades back to clear.
 		if ( _vignette.IsValid() ) _vignette.Color = Color.Lerp( _vignette.Color, Color.Transparent, Time.Delta * 2f );
 	}

@@ -114,6 +114,13 @@ public sealed class TDM : Gamemode
 		}
 	}
 
+	public override void OnWaiting()
+	{
+		// A round sent back to waiting starts over from the build phase.
+		CurrentPlayingState = PlayingState.None;
+		base.OnWaiting();
+	}
+
 	public override void OnPlayingUpdate()
 	{
 		base.OnPlayingUpdate();

@@ -124,7 +124,7 @@ public class DrillGear : Equipment
 			if ( tr.Hitbox?.GameObject?.Components?.Get<UnitComponent>() is { IsValid: true } unit )
 			{
 				// Hit Damage stub (for weapon)
-				if ( _HitDelay )
+				if ( _HitDelay && SpinSpeed >= SpinSpeedLimit )
 				{
 					unit.TryDamage( new DamageInfo()
 					{
@@ -270,11 +270,13 @@ public class DrillGear : Equipment
 					RenderImpact( FleshImpact ); return;
 				}
 				
+				// A sphere touching a neighbour through a hole can name an already empty voxel.
+				var hadVoxel = ( trace.Component as VoxelMap ).GetByOffset( blockPos ).HasVoxel;
 				VoxelMap.Instance?.TryDamagePlayerRadius( blockPos, 12, 3.5f );
 				
 				// Only reached for voxel hits, since a flesh hit returned above, so the cast
 				// holds. A block is only granted once the damage has actually emptied the voxel.
-				if ( !( trace.Component as VoxelMap ).GetByOffset( blockPos ).HasVoxel )
+				if ( hadVoxel && !( trace.Component as VoxelMap ).GetByOffset( blockPos ).HasVoxel )
 				{
 					GiveBlocks( Owner.Inventory.Get<BlockGear>(), 1 );
 				}

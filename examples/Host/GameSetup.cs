@@ -143,10 +143,9 @@ public static class GameSetup
 
 		var target = Prefab( "prefabs/bnb/targetpractice.prefab" );
 		target.AddComponent<TargetPracticeMan>();
-		var dummy = Child( target, "Dummy" );
-		dummy.AddComponent<BNB.NPC>();
-		dummy.AddComponent<UnitComponent>();
-		Box( dummy, new Vector3( 32, 32, 72 ), new Vector3( 0, 0, 36 ) );
+		target.AddComponent<BNB.NPC>();
+		target.AddComponent<UnitComponent>();
+		Box( target, new Vector3( 32, 32, 72 ), new Vector3( 0, 0, 36 ) );
 	}
 
 	static Weapon Weapon( string name, int damage, int ammo, float delay, bool automatic )

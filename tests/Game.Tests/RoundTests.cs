@@ -1,21 +1,74 @@
 using Fortwars;
+using Sandbox.Events;
 
 namespace GameTests;
 
 public class RoundTests
 {
-	[Fact]
-	public void A_round_goes_from_waiting_to_playing_once_two_players_are_in()
+	/// <summary>Records the round events dispatched on the scene.</summary>
+	private sealed class Seen : Component, IGameEventHandler<OnGameWaiting>, IGameEventHandler<OnBuildMode>, IGameEventHandler<OnFightMode>,
+		IGameEventHandler<OnGameEnd>, IGameEventHandler<OnTeamWin>
 	{
-		World.Fresh();
-		World.Map( "tdm" );
-		EngineHost.Tick( 0.1f );
+		public List<string> Events { get; } = new();
+		public void OnGameEvent( OnGameWaiting e ) => Events.Add( "waiting" );
+		public void OnGameEvent( OnBuildMode e ) => Events.Add( "build" );
+		public void OnGameEvent( OnFightMode e ) => Events.Add( "fight" );
+		public void OnGameEvent( OnGameEnd e ) => Events.Add( "end" );
+		public void OnGameEvent( OnTeamWin e ) => Events.Add( $"win {e.team}" );
+	}
+
+	private static Team TeamOf( PlayerController player ) => player.TeamComponent.Team;
+
+	[Fact]
+	public void A_fortwars_round_is_built_fought_won_on_ball_time_and_followed_by_the_next()
+	{
+		var output = World.Fresh();
+		World.Map( "fortwars" );
+		var seen = new GameObject( "Seen" ).AddComponent<Seen>();
+		// Alone, the local player waits; with a second player the round starts, teams are dealt
+		// and the building tools given.
+		EngineHost.Tick( 6 );
 		Assert.Equal( GameSystem.GameState.Waiting, World.System.State );
 
-		World.Join( "bob" );
+		var bob = World.Join( "bob" );
 		EngineHost.Tick( 6 );
-
+		var mode = Assert.IsType<FortwarsMode>( GameSystem.GetGamemode() );
 		Assert.Equal( GameSystem.GameState.Playing, World.System.State );
-		Assert.Equal( 2, Game.ActiveScene.GetAllComponents<PlayerController>().Count() );
+		Assert.Equal( FortwarsMode.PlayingState.Building, mode.CurrentPlayingState );
+		var me = World.Player( Connection.Local );
+		Assert.Equal( Team.Red, TeamOf( me ) );
+		Assert.Equal( Team.Blue, TeamOf( World.Player( bob ) ) );
+		Assert.Contains( me.Inventory.ItemsData, x => x.ResourceName == "propgun" );
+		Assert.Single( Game.ActiveScene.GetAll<RollerMine>() );
+
+		// The build phase runs its time, then the fight starts.
+		EngineHost.Tick( World.System.BuildTime );
+		Assert.Equal( FortwarsMode.PlayingState.Fighting, mode.CurrentPlayingState );
+		Assert.Contains( "fight_alarm", output.ToString() );
+
+		// Red holds the ball until its time is used up: Red wins, its player gets the win, the
+		// voting opens and the ball times are set back.
+		World.System.AddBallTime( Team.Red, 200 );
+		World.System.AddBallTime( Team.Blue, 50 );
+		EngineHost.Tick( 0.1f );
+		Assert.Equal( GameSystem.GameState.Playing, World.System.State );
+		World.System.AddBallTime( Team.Red, 100 );
+		EngineHost.Tick( 0.1f );
+		Assert.Equal( GameSystem.GameState.Ending, World.System.State );
+		Assert.Equal( World.System.InitRedTimeHeld, World.System.RedTimeHeld );
+		Assert.Single( Game.ActiveScene.GetAll<MapVoting>() );
+		Assert.Contains( "win_music", output.ToString() );
+		var wins = Sandbox.Services.Leaderboards.GetFromStat( "OG-wins" );
+		wins.Refresh();
+		Assert.Equal( 1, Assert.Single( wins.Entries ).Value );
+
+		// After EndTime the round is over and the next one waits for players with a fresh mode.
+		EngineHost.Tick( World.System.EndTime );
+		Assert.Equal( GameSystem.GameState.Waiting, World.System.State );
+		Assert.NotSame( mode, GameSystem.GetGamemode() );
+		Assert.Empty( Game.ActiveScene.GetAll<MapVoting>() );
+		Assert.All( Game.ActiveScene.GetAll<PlayerController>(), x => Assert.Equal( Team.None, TeamOf( x ) ) );
+		Assert.Equal( ["waiting", "build", "fight", "win Red", "end", "waiting"], seen.Events );
+		Assert.Contains( "Game state: Ended", output.ToString() );
 	}
 }

@@ -7,7 +7,7 @@ namespace Sandbox;
 static class Prefabs
 {
 	/// <summary>Copies the tree of source, its components and their property values (get+set properties declared
-	/// below Component), pointing references into the tree at the copies; lists are copied shallowly.
+	/// below Component, except time stamps), pointing references into the tree at the copies; lists are copied shallowly.
 	/// The copy gets its lifecycle once it is inside a scene.</summary>
 	internal static GameObject Clone( GameObject source, global::Transform transform, GameObject parent, bool startEnabled, string name )
 	{
@@ -58,6 +58,8 @@ static class Prefabs
 			foreach ( var p in type.GetProperties( flags ) )
 			{
 				if ( !p.CanRead || !p.CanWrite || p.GetIndexParameters().Length > 0 ) continue;
+				// A time stamp belongs to the instance: the copy keeps the one it was made with.
+				if ( p.PropertyType == typeof( TimeSince ) || p.PropertyType == typeof( TimeUntil ) ) continue;
 				try { p.SetValue( to, Remap( p.GetValue( from ), map ) ); }
 				catch ( Exception ) { }
 			}

@@ -1,0 +1,88 @@
+using Fortwars;
+
+namespace GameTests;
+
+public class ComponentTests
+{
+	private static PlayerController Me()
+	{
+		World.Fresh();
+		World.Map( "fortwars" );
+		EngineHost.Tick( 0.1f );
+		return World.Player( Connection.Local );
+	}
+
+	private static float Away( PlayerController player, Vector3 from ) => player.WorldPosition.WithZ( 0 ).Distance( from );
+
+	[Fact]
+	public void An_idle_player_is_afk_after_the_threshold_and_respawned_once_until_they_look_around()
+	{
+		var me = Me();
+		var afk = me.Components.Get<AFKChecker>();
+		var aside = new Vector3( 300, 300, 0 );
+		Input.AnalogLook = new Angles( 0, 90, 0 );
+		EngineHost.Tick( 590 );
+		me.WorldPosition = aside;
+		EngineHost.Tick( 5 );
+		Assert.False( afk.IsAFK );
+		Assert.True( Away( me, aside ) < 1 );
+
+		// Past the threshold: AFK, and sent back to a spawn point once.
+		EngineHost.Tick( 6 );
+		Assert.True( afk.IsAFK );
+		Assert.True( Away( me, aside ) > 100 );
+		me.WorldPosition = aside;
+		EngineHost.Tick( 5 );
+		Assert.True( afk.IsAFK );
+		Assert.True( Away( me, aside ) < 1 );
+
+		// A look below the threshold is no return; a real one is.
+		Input.AnalogLook = new Angles( 0, 0.5f, 0 );
+		EngineHost.Tick( 0.05f );
+		Assert.True( afk.IsAFK );
+		Input.AnalogLook = new Angles( 0, 5, 0 );
+		EngineHost.Tick( 0.05f );
+		Assert.False( afk.IsAFK );
+	}
+
+	[Fact]
+	public void A_fading_object_fades_out_after_its_time_and_is_then_destroyed()
+	{
+		World.Fresh();
+		var gib = new GameObject( "Gib" );
+		var model = gib.AddComponent<ModelRenderer>();
+		var decal = new GameObject( "Decal" );
+		var paint = decal.AddComponent<Decal>();
+		foreach ( var go in new[] { gib, decal } )
+		{
+			var fade = go.AddComponent<FadeAfter>();
+			fade.Time = 1;
+			fade.FadeTime = 2;
+		}
+
+		EngineHost.Tick( 0.9f );
+		Assert.Equal( [1f, 1f], [model.Tint.a, paint.ColorTint.a] );
+		EngineHost.Tick( 1.1f );
+		Assert.InRange( model.Tint.a, 0.4f, 0.6f );
+		Assert.InRange( paint.ColorTint.a, 0.4f, 0.6f );
+		EngineHost.Tick( 1.1f );
+		Assert.False( gib.IsValid() );
+		Assert.False( decal.IsValid() );
+	}
+
+	[Fact]
+	public void Spawn_protection_ends_after_its_time()
+	{
+		var me = Me();
+		var health = me.HealthComponent;
+		me.Respawn();
+		health.TakeDamage( me.GameObject, 10 );
+		Assert.True( health.HasSpawnProtection );
+		Assert.Equal( 100, health.Health );
+
+		EngineHost.Tick( 10.1f );
+		Assert.False( health.HasSpawnProtection );
+		health.TakeDamage( me.GameObject, 10 );
+		Assert.Equal( 90, health.Health );
+	}
+}
