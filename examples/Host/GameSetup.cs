@@ -62,7 +62,11 @@ public static class GameSetup
 		system.BallPrefab = Prefab( "prefabs/ball.prefab" );
 		system.FightAlarmSound = Sound( "sounds/fight_alarm.sound" );
 		system.WinMusicSound = Sound( "sounds/win_music.sound" );
-		Child( core, "Camera" ).AddComponent<CameraComponent>();
+		var camera = Child( core, "Camera" );
+		camera.AddComponent<CameraComponent>();
+		var aim = camera.AddComponent<Aimbob>();
+		Set( aim, "Snappiness", 10f );
+		Set( aim, "ReturnSpeed", 5f );
 		var hud = Child( core, "Hud" );
 		hud.AddComponent<HUD>();
 		hud.AddComponent<PopupHolder>();
@@ -246,6 +250,8 @@ public static class GameSetup
 
 	static void BuildBnb( Scene scene )
 	{
+		// Not a Fortwars map: no core is spawned here.
+		Child( scene, "LoadBlocker" ).AddComponent<LoadBlocker>();
 		var map = Child( scene, "VoxelMap" ).AddComponent<VoxelMap>();
 		for ( var x = -4; x <= 4; x++ )
 			for ( var y = -4; y <= 4; y++ )
@@ -264,6 +270,9 @@ public static class GameSetup
 		var drill = gear.AddComponent<DrillGear>();
 		drill.ViewmodelRenderer = gear.AddComponent<SkinnedModelRenderer>();
 		drill.BlockImpact = drill.FleshImpact = Prefab( "prefabs/explosion.prefab" );
+		drill.HitSound = Sound( "sounds/bnb/drill_hit.sound" );
+		drill.ChargeWarning = Sound( "sounds/bnb/drill_warning.sound" );
+		drill.ChargeEmpty = Sound( "sounds/bnb/drill_empty.sound" );
 		gear.AddComponent<TextRenderer>();
 		gear.AddComponent<BlockGear>();
 		player.Deploy( drill );
@@ -274,6 +283,12 @@ public static class GameSetup
 		client.NetworkSpawn( Connection.Local );
 		Child( scene, "State" ).AddComponent<BNB.State>();
 		Child( scene, "Screen" ).AddComponent<BnbScreen>();
+
+		// A target dummy placed beside the wall, strafing across the pawn's view at y 200.
+		var facing = Rotation.LookAt( new Vector3( -1, 0, 0 ) );
+		var dummy = Prefab( "prefabs/bnb/targetpractice.prefab" ).Clone( new Vector3( 150, 200, 0 ), facing ).Components.Get<TargetPracticeMan>();
+		dummy.StartingPosition = dummy.WorldPosition;
+		dummy.StartingRotation = facing;
 	}
 }
 
@@ -282,7 +297,7 @@ public sealed class BnbScreen : PanelComponent
 {
 	protected override void OnStart()
 	{
-		foreach ( var slot in Enum.GetValues<LoadoutSlot>() )
+		foreach ( var slot in Enum.GetValues<LoadoutSlot>().Where( x => x != LoadoutSlot.None ) )
 			Panel.AddChild( new LoadoutSelector { Slot = slot } );
 		Panel.AddChild( new LobbyBrowser() );
 	}

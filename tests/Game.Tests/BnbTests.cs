@@ -119,9 +119,10 @@ public class BnbTests
 	public void The_target_dummy_strafes_then_teleports_and_its_command_is_refused_to_a_non_developer()
 	{
 		var output = Bnb();
+		var placed = Game.ActiveScene.GetAllComponents<TargetPracticeMan>().Count();
 		ConsoleSystem.Run( "bnb_target_practice" );
 		EngineHost.Tick( 0.1f );
-		Assert.Empty( Game.ActiveScene.GetAllComponents<TargetPracticeMan>() );
+		Assert.Equal( placed, Game.ActiveScene.GetAllComponents<TargetPracticeMan>().Count() );
 		Assert.DoesNotContain( "Unknown command", output.ToString() );
 
 		var start = new Vector3( 0, 0, 200 );

@@ -46,7 +46,9 @@ public class Scene : GameObject
 		}
 
 		Lifecycle.Safe( () => build( this ) );
-		foreach ( var startup in systems.OfType<ISceneStartup>().ToList() ) Lifecycle.Safe( startup.OnHostInitialize );
+		// Only a full load starts the host afresh; an additive load (a map into the running scene) does not.
+		if ( !additive )
+			foreach ( var startup in systems.OfType<ISceneStartup>().ToList() ) Lifecycle.Safe( startup.OnHostInitialize );
 		RunStage( GameObjectSystem.Stage.SceneLoaded );
 
 		var targets = GetAllComponents<Component.INetworkListener>().ToList();

@@ -44,6 +44,7 @@ public static class HostConsole
 				if ( !Sandbox.UI.UiHost.Click( Game.ActiveScene, text ) ) EngineHost.Output.WriteLine( $"[ui] nothing to click with text \"{text}\"" );
 				break;
 			case "esc": Input.EscapePressed = true; break;
+			case "put": Put( Arg( 1 ), new Vector3( Number( 2 ), Number( 3 ), Number( 4 ) ) ); break;
 			case "lobby" when args.Count > 1 && args[1] == "add":
 				Networking.AddLobby( new LobbyInformation
 				{
@@ -66,9 +67,19 @@ public static class HostConsole
 		"look" => "look PITCH YAW",
 		"move" => "move X Y",
 		"lobby" => "lobby add NAME MAP PLAYERS MAX",
+		"put" => "put NAME X Y Z",
 		"tick" => "tick SECONDS",
 		_ => $"{command} ACTION",
 	};
+
+	/// <summary>Moves the scene's first root object owned by the named connection (the local one is "Player"): joined players have no input to move with.</summary>
+	static void Put( string name, Vector3 position )
+	{
+		var owner = Connection.All.FirstOrDefault( c => string.Equals( c.DisplayName, name, StringComparison.OrdinalIgnoreCase ) );
+		var go = Game.ActiveScene.Children.FirstOrDefault( g => owner is not null && g.Network.Owner == owner );
+		if ( go is null ) throw new ArgumentException( $"no object owned by {name}" );
+		go.WorldPosition = position;
+	}
 
 	/// <summary>A stable id from a name, in a range below every real account, so never a developer's nor the local one.</summary>
 	static long SteamIdFor( string name )

@@ -30,7 +30,12 @@ namespace Sandbox
 
 		public static void Connect( ulong lobbyId ) => EngineHost.Output.WriteLine( $"[network] connect to lobby {lobbyId}" );
 
-		public static void Disconnect() => EngineHost.Output.WriteLine( "[network] disconnect" );
+		/// <summary>Leaves the session: the joined connections are gone with it.</summary>
+		public static void Disconnect()
+		{
+			EngineHost.Output.WriteLine( "[network] disconnect" );
+			Connection.Reset();
+		}
 
 		internal static void Reset() => lobbies.Clear();
 	}

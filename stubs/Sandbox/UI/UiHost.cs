@@ -1,11 +1,12 @@
 // Stand-in for the host's view of the UI: prints the panel trees of a scene and clicks elements by their text.
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace Sandbox.UI;
 
 public static class UiHost
 {
-	/// <summary>Every enabled PanelComponent's tree, one element a line, indented by depth (a leaf closes on its line); elements with the class "hidden" are left out.</summary>
+	/// <summary>Every enabled PanelComponent's tree, one element a line, indented by depth (a leaf closes on its line); elements with the class "hidden" or a style of opacity 0 are left out.</summary>
 	public static string Dump( Scene scene )
 	{
 		var text = new StringBuilder();
@@ -38,15 +39,18 @@ public static class UiHost
 
 	static IEnumerable<Panel> Shown( Panel panel )
 	{
-		if ( panel.HasClass( "hidden" ) ) yield break;
+		if ( Hidden( panel ) ) yield break;
 		yield return panel;
 		foreach ( var c in panel.Children.ToList() )
 			foreach ( var p in Shown( c ) ) yield return p;
 	}
 
+	static bool Hidden( Panel panel ) =>
+		panel.HasClass( "hidden" ) || Regex.IsMatch( panel.Attribute( "style" ) as string ?? "", @"opacity:\s*0(?![.,\d])" );
+
 	static void Write( StringBuilder text, Panel panel, int depth )
 	{
-		if ( panel.HasClass( "hidden" ) ) return;
+		if ( Hidden( panel ) ) return;
 		text.Append( ' ', depth * 2 ).Append( '<' ).Append( panel.ElementName );
 		if ( panel.Classes.Any() ) text.Append( " class=\"" ).Append( string.Join( " ", panel.Classes ) ).Append( '"' );
 		text.Append( '>' ).Append( panel.ShownText );
