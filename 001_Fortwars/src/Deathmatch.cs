@@ -36,7 +36,7 @@ public sealed class Deathmatch : Gamemode
 		Winner = null;
 		foreach ( var player in Scene.GetAll<PlayerController>() )
 		{
-			MoveToSpawn( player );
+			player.SpawnAt( Scene.GetAll<TeamSpawnPoint>().Where( x => x.Tags.Has( "deathmatch" ) ) );
 			player.Inventory?.OpenClassSelect();
 		}
 	}
@@ -76,16 +76,5 @@ public sealed class Deathmatch : Gamemode
 		inventory.OpenClassSelect();
 		if ( inventory.SelectedClass is not null )
 			inventory.AddItem( inventory.SelectedClass.WeaponData );
-	}
-
-	private void MoveToSpawn( PlayerController player )
-	{
-		// Spawn points tagged deathmatch, or any spawn point when none is tagged.
-		var spawns = Scene.GetAll<TeamSpawnPoint>().Where( x => x.Tags.Has( "deathmatch" ) ).ToList();
-		if ( spawns.Count == 0 )
-			spawns = Scene.GetAll<TeamSpawnPoint>().ToList();
-
-		if ( spawns.Count > 0 )
-			player.SetWorld( Game.Random.FromList( spawns ).WorldTransform );
 	}
 }

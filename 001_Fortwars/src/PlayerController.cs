@@ -229,7 +229,7 @@ public sealed class PlayerController : Component, IGameEventHandler<DeathEvent>,
 	/// <summary>
 	/// A random one of the given spawn points, or of all of them when none is given.
 	/// </summary>
-	private void SpawnAt( IEnumerable<TeamSpawnPoint> preferred )
+	public void SpawnAt( IEnumerable<TeamSpawnPoint> preferred )
 	{
 		var spawns = preferred.ToList();
 		if ( spawns.Count == 0 ) spawns = Scene.GetAll<TeamSpawnPoint>().ToList();

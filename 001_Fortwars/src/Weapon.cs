@@ -114,11 +114,7 @@ public sealed class Weapon : Item
 		var projectile = ProjectilePrefab.Clone( new Transform( origin + forward * 32f, Rotation.LookAt( forward ) ) );
 
 		if ( projectile.Components.TryGet<GrenadeObject>( out var grenade ) )
-		{
 			grenade.Owner = owner.GameObject;
-			// The fuse counts from the launch, not from when the prefab was made.
-			grenade.Throw = 0;
-		}
 		if ( projectile.Components.TryGet<GuidedProjectile>( out var guided ) )
 			guided.Gunner = owner.GameObject;
 		if ( projectile.Components.TryGet<Rigidbody>( out var rb ) )

@@ -81,38 +81,4 @@ public class VoxelMap : Collider
 		}
 		return distance <= maxDistance;
 	}
-
-	/// <summary> Slab test of a ray against a box; a start inside gives 0. </summary>
-	private static bool SweepBox( BBox box, Vector3 start, Vector3 dir, float maxDistance, out float distance, out Vector3 normal )
-	{
-		distance = 0;
-		normal = -dir;
-		if ( box.Contains( start, 0 ) ) return true;
-
-		float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-		for ( var i = 0; i < 3; i++ )
-		{
-			float s = Axis( start, i ), d = Axis( dir, i ), lo = Axis( box.Mins, i ), hi = Axis( box.Maxs, i );
-			if ( MathF.Abs( d ) < 1e-8f )
-			{
-				if ( s < lo || s > hi ) return false;
-				continue;
-			}
-
-			float t1 = (lo - s) / d, t2 = (hi - s) / d;
-			if ( t1 > t2 ) (t1, t2) = (t2, t1);
-			if ( t1 > tmin )
-			{
-				tmin = t1;
-				normal = i == 0 ? new Vector3( -MathF.Sign( d ), 0, 0 ) : i == 1 ? new Vector3( 0, -MathF.Sign( d ), 0 ) : new Vector3( 0, 0, -MathF.Sign( d ) );
-			}
-			tmax = MathF.Min( tmax, t2 );
-			if ( tmin > tmax ) return false;
-		}
-
-		distance = tmin;
-		return tmin >= 0 && tmin <= maxDistance;
-	}
-
-	private static float Axis( Vector3 v, int i ) => i == 0 ? v.x : i == 1 ? v.y : v.z;
 }

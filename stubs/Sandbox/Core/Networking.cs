@@ -33,48 +33,23 @@ public enum NetworkMode
 
 /// <summary>Marks a synced property; in one process every copy is the same object, so nothing is done.</summary>
 [AttributeUsage( AttributeTargets.Property | AttributeTargets.Field )]
-public class SyncAttribute : Attribute
-{
-	public SyncFlags Flags { get; }
-	public SyncAttribute() { }
-	public SyncAttribute( SyncFlags flags ) => Flags = flags;
-}
+public class SyncAttribute( SyncFlags flags = SyncFlags.None ) : Attribute;
 
 /// <summary>Rpc markers; the methods just run locally at once.</summary>
 public static class Rpc
 {
 	[AttributeUsage( AttributeTargets.Method )]
-	public class BroadcastAttribute : Attribute
-	{
-		public NetFlags Flags { get; }
-		public BroadcastAttribute() { }
-		public BroadcastAttribute( NetFlags flags ) => Flags = flags;
-	}
+	public class BroadcastAttribute( NetFlags flags = NetFlags.None ) : Attribute;
 
 	[AttributeUsage( AttributeTargets.Method )]
-	public class OwnerAttribute : Attribute
-	{
-		public NetFlags Flags { get; }
-		public OwnerAttribute() { }
-		public OwnerAttribute( NetFlags flags ) => Flags = flags;
-	}
+	public class OwnerAttribute( NetFlags flags = NetFlags.None ) : Attribute;
 
 	[AttributeUsage( AttributeTargets.Method )]
-	public class HostAttribute : Attribute
-	{
-		public NetFlags Flags { get; }
-		public HostAttribute() { }
-		public HostAttribute( NetFlags flags ) => Flags = flags;
-	}
+	public class HostAttribute( NetFlags flags = NetFlags.None ) : Attribute;
 }
 
 [AttributeUsage( AttributeTargets.Method )]
-public class BroadcastAttribute : Attribute
-{
-	public NetFlags Flags { get; }
-	public BroadcastAttribute() { }
-	public BroadcastAttribute( NetFlags flags ) => Flags = flags;
-}
+public class BroadcastAttribute( NetFlags flags = NetFlags.None ) : Attribute;
 
 /// <summary>GameObject.Network: ownership of an object tree.</summary>
 public sealed class NetworkAccessor

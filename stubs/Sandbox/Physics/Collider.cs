@@ -42,9 +42,12 @@ public abstract class Collider : Component
 	/// Distance along dir (a unit vector) at which a sphere of the given radius first touches this
 	/// collider, within maxDistance. A start already touching gives 0 with normal -dir.
 	/// </summary>
-	protected internal virtual bool Sweep( Vector3 start, Vector3 dir, float maxDistance, float radius, out float distance, out Vector3 normal )
+	protected internal virtual bool Sweep( Vector3 start, Vector3 dir, float maxDistance, float radius, out float distance, out Vector3 normal ) =>
+		SweepBox( WorldBounds.Grow( radius ), start, dir, maxDistance, out distance, out normal );
+
+	/// <summary>Slab test of a ray along dir against a world box; a start inside gives 0 with normal -dir.</summary>
+	protected static bool SweepBox( BBox b, Vector3 start, Vector3 dir, float maxDistance, out float distance, out Vector3 normal )
 	{
-		var b = WorldBounds.Grow( radius );
 		distance = 0;
 		normal = dir.IsNearlyZero() ? Vector3.Up : -dir;
 		if ( b.Contains( start, 0 ) ) return true;
