@@ -26,6 +26,10 @@ public sealed class Deathmatch : Gamemode
 
 		foreach ( var mine in Scene.GetAll<RollerMine>().ToList() )
 			mine.GameObject.Destroy();
+
+		// Each player's own prop limit, set on the host as the sibling modes do.
+		var gameSystem = GameSystem.GetGameSystem();
+		if ( IsHost && gameSystem.IsValid() ) gameSystem.CustomPropLimit = 20;
 	}
 
 	public override void OnPlaying()

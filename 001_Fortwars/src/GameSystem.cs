@@ -348,6 +348,7 @@ public sealed class GameSystem : Component, Component.INetworkListener
 		{
 			player.Kills = 0;
 			player.Deaths = 0;
+			player.Components.Get<KillStreakTracker>()?.ResetAllStreaks();
 			player.Respawn();
 		}
 	}

@@ -74,9 +74,27 @@ public sealed class Inventory : Component
 		if ( CurrentItem.IsValid() ) GameEvent.Dispatch( CurrentItem, new OnItemEquipped() );
 	}
 
+	/// <summary>
+	/// Max health and speeds from before the first class pick; clearing the class puts them back.
+	/// </summary>
+	(int Health, float Walk, float Run, float Jump)? classless;
+
+	/// <summary>
+	/// Undoes AddClass: no class, no ability, and the health and speeds from before any class.
+	/// </summary>
 	public void ClearSelectedClass()
 	{
 		SelectedClass = null;
+
+		var player = Player;
+		if ( !player.IsValid() ) return;
+		if ( player.Ability.IsValid() ) player.Ability.GameObject.Destroy();
+		player.Ability = null;
+
+		if ( classless is not { } stats ) return;
+		(player.WalkSpeed, player.RunSpeed, player.JumpForce) = (stats.Walk, stats.Run, stats.Jump);
+		var health = Components.Get<HealthComponent>();
+		if ( health.IsValid() ) health.MaxHealth = health.Health = stats.Health;
 	}
 
 	/// <summary>
@@ -104,20 +122,23 @@ public sealed class Inventory : Component
 		var gamemode = GameSystem.GetGamemode();
 		gamemode?.OnPlayerClassSelect( this );
 
+		var health = Components.Get<HealthComponent>();
+		var player = Player;
+		if ( SelectedClass == null && health.IsValid() && player.IsValid() )
+			classless = (health.MaxHealth, player.WalkSpeed, player.RunSpeed, player.JumpForce);
+
 		SelectedClass = playerClass;
 		if ( gamemode?.ClearInventoryOnClassSelect() ?? true ) ClearAll();
 		if ( gamemode?.GiveWeaponInClassSelect() ?? true ) AddItem( playerClass.WeaponData );
 		if ( gamemode?.GiveGravGunInClassSelect() ?? true )
 			AddItem( ResourceLibrary.GetAll<WeaponData>().FirstOrDefault( x => x.ResourceName == "gravgun" ) );
 
-		var health = Components.Get<HealthComponent>();
 		if ( health.IsValid() )
 		{
 			health.MaxHealth = playerClass.Health;
 			health.Health = playerClass.Health;
 		}
 
-		var player = Player;
 		if ( player.IsValid() )
 		{
 			player.WalkSpeed = playerClass.WalkSpeed;

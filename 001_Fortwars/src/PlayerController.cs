@@ -45,7 +45,18 @@ public sealed class PlayerController : Component, IGameEventHandler<DeathEvent>,
 	[Sync] public Angles EyeAngles { get; set; }
 	public float OverrideFOV { get; set; }
 	public bool Noclip { get; set; }
-	[Sync] public bool IsRespawning { get; set; }
+	/// <summary>
+	/// Kept as the "respawning" tag, which shots and projectiles pass through.
+	/// </summary>
+	[Sync] public bool IsRespawning
+	{
+		get => Tags.Has( "respawning" );
+		set
+		{
+			if ( value ) Tags.Add( "respawning" );
+			else Tags.Remove( "respawning" );
+		}
+	}
 	[Sync] public int Kills { get; set; }
 	[Sync] public int Deaths { get; set; }
 	[Sync] public float AbilityBar { get; set; } = 100f;

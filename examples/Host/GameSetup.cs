@@ -136,7 +136,8 @@ public static class GameSetup
 		var ragdoll = Prefab( "prefabs/zombie_ragdoll.prefab" );
 		ragdoll.AddComponent<SkinnedModelRenderer>();
 		ragdoll.AddComponent<ModelPhysics>();
-		ragdoll.AddComponent<TimeSelfDestruct>();
+		Set( ragdoll.AddComponent<TimeSelfDestruct>(), "Seconds", 15f );
+		ragdoll.AddComponent<FadeAfter>();
 
 		var visual = Prefab( "prefabs/respawnvisual.prefab" );
 		var rv = visual.AddComponent<RespawnVisual>();
@@ -243,9 +244,19 @@ public static class GameSetup
 			wall.AddComponent<ModelRenderer>();
 			Box( wall, new Vector3( 20, 6000, 400 ), new Vector3( 0, 0, 200 ), true );
 		}
-		var trigger = Child( scene, "WallTrigger" );
-		Box( trigger, new Vector3( 820, 6000, 400 ), new Vector3( 0, 0, 200 ), true ).IsTrigger = true;
-		trigger.AddComponent<WallTrigger>();
+		Trigger<WallTrigger>( walls, "WallTrigger", default, new Vector3( 820, 6000, 400 ) );
+
+		// Falling off the ground ends in the kill volume under it; the hurt volume stands aside.
+		Trigger<DeathTrigger>( scene, "DeathTrigger", new Vector3( 0, 0, -1200 ), new Vector3( 20000, 20000, 200 ) );
+		Trigger<DamageTrigger>( scene, "DamageTrigger", new Vector3( 1000, 1000, 0 ), new Vector3( 200, 200, 100 ) );
+	}
+
+	/// <summary>A trigger box standing on position, with its listener.</summary>
+	static void Trigger<T>( GameObject parent, string name, Vector3 position, Vector3 size ) where T : Component, new()
+	{
+		var go = Child( parent, name, position );
+		Box( go, size, new Vector3( 0, 0, size.z / 2 ), true ).IsTrigger = true;
+		go.AddComponent<T>();
 	}
 
 	static void BuildBnb( Scene scene )

@@ -46,28 +46,19 @@ public class ComponentTests
 	}
 
 	[Fact]
-	public void A_fading_object_fades_out_after_its_time_and_is_then_destroyed()
+	public void A_zombie_ragdoll_stays_then_fades_out_and_is_destroyed()
 	{
 		World.Fresh();
-		var gib = new GameObject( "Gib" );
-		var model = gib.AddComponent<ModelRenderer>();
-		var decal = new GameObject( "Decal" );
-		var paint = decal.AddComponent<Decal>();
-		foreach ( var go in new[] { gib, decal } )
-		{
-			var fade = go.AddComponent<FadeAfter>();
-			fade.Time = 1;
-			fade.FadeTime = 2;
-		}
+		var ragdoll = GameObject.Clone( "prefabs/zombie_ragdoll.prefab" );
+		var fade = ragdoll.Components.Get<FadeAfter>();
+		var model = ragdoll.Components.Get<ModelRenderer>();
 
-		EngineHost.Tick( 0.9f );
-		Assert.Equal( [1f, 1f], [model.Tint.a, paint.ColorTint.a] );
-		EngineHost.Tick( 1.1f );
+		EngineHost.Tick( fade.Time - 0.1f );
+		Assert.Equal( 1f, model.Tint.a );
+		EngineHost.Tick( 0.1f + fade.FadeTime / 2 );
 		Assert.InRange( model.Tint.a, 0.4f, 0.6f );
-		Assert.InRange( paint.ColorTint.a, 0.4f, 0.6f );
-		EngineHost.Tick( 1.1f );
-		Assert.False( gib.IsValid() );
-		Assert.False( decal.IsValid() );
+		EngineHost.Tick( fade.FadeTime / 2 + 0.1f );
+		Assert.False( ragdoll.IsValid() );
 	}
 
 	[Fact]

@@ -54,11 +54,13 @@ public class PlayerTests
 		Assert.Equal( 1, me.Components.Get<KillStreakTracker>().CurrentStreak );
 		Assert.Equal( 1, StatOf( "kills" ) );
 		Assert.True( bob.IsRespawning );
+		Assert.True( bob.Tags.Has( "respawning" ) );
 		Assert.False( bob.Body.Enabled );
 
 		EngineHost.Tick( bob.RespawnTime + 0.1f );
 
 		Assert.False( bob.IsRespawning );
+		Assert.False( bob.Tags.Has( "respawning" ) );
 		Assert.True( bob.Body.Enabled );
 		Assert.False( bob.HealthComponent.IsDead );
 		Assert.Equal( bob.HealthComponent.MaxHealth, bob.HealthComponent.Health );

@@ -46,6 +46,11 @@ public class RoundTests
 		Assert.Equal( FortwarsMode.PlayingState.Fighting, mode.CurrentPlayingState );
 		Assert.Contains( "fight_alarm", output.ToString() );
 
+		// A class and a kill streak from this round do not carry into the next.
+		me.Inventory.AddClass( ResourceLibrary.Get<PlayerClass>( "classes/juggernaut.class" ) );
+		var streak = me.Components.Get<KillStreakTracker>();
+		streak.OnKill();
+
 		// Red holds the ball until its time is used up: Red wins, its player gets the win, the
 		// voting opens and the ball times are set back.
 		World.System.AddBallTime( Team.Red, 200 );
@@ -69,6 +74,11 @@ public class RoundTests
 		Assert.Empty( Game.ActiveScene.GetAll<MapVoting>() );
 		Assert.All( Game.ActiveScene.GetAll<PlayerController>(), x => Assert.Equal( Team.None, TeamOf( x ) ) );
 		Assert.Equal( ["waiting", "build", "fight", "win Red", "end", "waiting"], seen.Events );
+		Assert.Equal( (0, 0), (streak.CurrentStreak, streak.HighestStreak) );
+		Assert.Null( me.Inventory.SelectedClass );
+		Assert.Null( me.Ability );
+		Assert.Equal( (100, 100), (me.HealthComponent.Health, me.HealthComponent.MaxHealth) );
+		Assert.Equal( (300f, 450f, 350f), (me.WalkSpeed, me.RunSpeed, me.JumpForce) );
 		Assert.Contains( "Game state: Ended", output.ToString() );
 	}
 }

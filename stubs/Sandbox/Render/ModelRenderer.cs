@@ -19,6 +19,24 @@ public class SkinnedModelRenderer : ModelRenderer
 
 	public Action<SceneModel.FootstepEvent> OnFootstepEvent { get; set; }
 
+	/// <summary>Distance walked between two foot events.</summary>
+	const float StrideLength = 50;
+	Vector3? lastPosition;
+	float walked;
+
+	/// <summary>Raises a foot event per stride walked: moved across without rising or falling, and not put there at once.</summary>
+	internal override void EngineFrame()
+	{
+		var moved = lastPosition is { } last ? WorldPosition - last : Vector3.Zero;
+		lastPosition = WorldPosition;
+		var step = moved.WithZ( 0 ).Length;
+		if ( MathF.Abs( moved.z ) > 0.01f || step >= StrideLength ) { walked = 0; return; }
+		walked += step;
+		if ( walked < StrideLength ) return;
+		walked -= StrideLength;
+		OnFootstepEvent?.Invoke( new SceneModel.FootstepEvent { Transform = WorldTransform } );
+	}
+
 	public void Set( string name, bool value ) => Parameters[name] = value;
 	public void Set( string name, float value ) => Parameters[name] = value;
 	public void Set( string name, int value ) => Parameters[name] = value;
