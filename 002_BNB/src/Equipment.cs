@@ -1,6 +1,3 @@
-using System.IO;
-using System.Text.Json;
-
 namespace BNB;
 
 /// <summary>
@@ -47,8 +44,7 @@ public abstract class Equipment : Component
 
 	private static Dictionary<LoadoutSlot, List<EquipEntry>> LoadRegistry()
 	{
-		var path = Path.Combine( AppContext.BaseDirectory, "Assets", "equipment", "equipment.json" );
-		var slots = File.Exists( path ) ? JsonSerializer.Deserialize<Dictionary<LoadoutSlot, List<EquipEntry>>>( File.ReadAllText( path ) ) : null;
+		var slots = FileSystem.Mounted.ReadJson<Dictionary<LoadoutSlot, List<EquipEntry>>>( "equipment/equipment.json" );
 
 		// Each entry learns its slot from the list it is in.
 		return (slots ?? new()).ToDictionary( x => x.Key, x => x.Value.Select( entry => entry with { Slot = x.Key } ).ToList() );

@@ -1,9 +1,4 @@
 // Stand-in for the outside library's collection extensions.
-namespace GameFish
-{
-	internal static class GameFishNamespace { }
-}
-
 namespace GameFish.Extensions
 {
 	public static class EnumerableExtensions

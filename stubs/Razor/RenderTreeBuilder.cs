@@ -165,8 +165,6 @@ namespace Microsoft.AspNetCore.Components.Rendering
 
 		public void AddAttribute( int sequence, string name, Action value ) => Attribute( name, value );
 
-		public void AddAttribute( int sequence, string name, MulticastDelegate value ) => Attribute( name, value );
-
 		void Attribute( string name, object value )
 		{
 			var panel = Top.Panel;

@@ -14,8 +14,6 @@ public abstract class Component : IValid
 	public Vector3 WorldPosition { get => GameObject.WorldPosition; set => GameObject.WorldPosition = value; }
 	public Rotation WorldRotation { get => GameObject.WorldRotation; set => GameObject.WorldRotation = value; }
 	public global::Transform WorldTransform { get => GameObject.WorldTransform; set => GameObject.WorldTransform = value; }
-	public Vector3 LocalPosition { get => GameObject.LocalPosition; set => GameObject.LocalPosition = value; }
-	public Rotation LocalRotation { get => GameObject.LocalRotation; set => GameObject.LocalRotation = value; }
 
 	internal bool enabled = true, destroyed, awoken, started, activeState;
 
@@ -50,7 +48,6 @@ public abstract class Component : IValid
 
 	public T AddComponent<T>( bool startEnabled = true ) where T : Component, new() => GameObject.AddComponent<T>( startEnabled );
 	public T GetOrAddComponent<T>( bool startEnabled = true ) where T : Component, new() => GameObject.Components.Get<T>( true ) ?? AddComponent<T>( startEnabled );
-	public T GetComponent<T>( bool includeDisabled = false ) => GameObject.GetComponent<T>( includeDisabled );
 	public IEnumerable<T> GetComponents<T>( bool includeDisabled = false ) => GameObject.GetComponents<T>( includeDisabled );
 
 	protected virtual void OnAwake() { }

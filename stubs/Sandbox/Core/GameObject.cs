@@ -21,7 +21,7 @@ public class GameObject : IValid
 		Tags = new GameTags( this );
 		Components = new ComponentList( this );
 		Network = new NetworkAccessor( this );
-		Transform = new GameTransform( this );
+		Transform = new GameTransform();
 		if ( parent is not null ) Attach( parent );
 	}
 
@@ -86,7 +86,6 @@ public class GameObject : IValid
 
 	public Vector3 LocalPosition { get => local.Position; set => local.Position = value; }
 	public Rotation LocalRotation { get => local.Rotation; set => local.Rotation = value; }
-	public Vector3 LocalScale { get => local.Scale; set => local.Scale = value; }
 	public global::Transform LocalTransform { get => local; set => local = value; }
 
 	/// <summary>The local transform composed with every parent's (position, rotation and scale).</summary>

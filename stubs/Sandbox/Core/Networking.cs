@@ -14,19 +14,15 @@ public enum NetFlags
 {
 	None = 0,
 	Reliable = 1,
-	Unreliable = 2,
 }
 
 public enum OwnerTransfer
 {
-	Fixed,
 	Takeover,
-	Request,
 }
 
 public enum NetworkMode
 {
-	Never,
 	Object,
 	Snapshot,
 }

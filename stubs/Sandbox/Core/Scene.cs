@@ -9,9 +9,6 @@ public class Scene : GameObject
 	internal readonly List<(GameObjectSystem.Stage Stage, int Order, Action Action, string Name)> listeners = new();
 	NavMesh navMesh;
 
-	/// <summary>A new empty scene with its own GameObjectSystems.</summary>
-	public Scene() : this( true ) { }
-
 	internal Scene( bool createSystems ) : base( null, "Scene" )
 	{
 		if ( createSystems ) CreateSystems();

@@ -11,7 +11,6 @@ public sealed class TaskSource
 
 	/// <summary>Completes on the frame loop after ms milliseconds of game time; never completes if the component is destroyed first.</summary>
 	public Task Delay( int ms ) => Timers.Add( owner, ms / 1000f, false, null );
-	public Task DelaySeconds( float seconds ) => Timers.Add( owner, seconds, false, null );
 	public Task DelayRealtimeSeconds( float seconds ) => Timers.Add( owner, seconds, true, null );
 }
 

@@ -33,7 +33,6 @@ public struct TimeUntil
 	public float Passed => Time.Now - start;
 	public static implicit operator TimeUntil( float seconds ) => new() { start = Time.Now, target = Time.Now + seconds };
 	public static implicit operator bool( TimeUntil tu ) => tu.Relative <= 0.0001f;
-	public static implicit operator float( TimeUntil tu ) => tu.Relative;
 	public override string ToString() => Relative.ToString();
 }
 
@@ -48,11 +47,9 @@ public struct RealTimeSince
 
 public struct RealTimeUntil
 {
-	float start, target;
+	float target;
 	public float Relative => target - RealTime.Now;
-	public float Passed => RealTime.Now - start;
-	public static implicit operator RealTimeUntil( float seconds ) => new() { start = RealTime.Now, target = RealTime.Now + seconds };
+	public static implicit operator RealTimeUntil( float seconds ) => new() { target = RealTime.Now + seconds };
 	public static implicit operator bool( RealTimeUntil tu ) => tu.Relative <= 0.0001f;
-	public static implicit operator float( RealTimeUntil tu ) => tu.Relative;
 	public override string ToString() => Relative.ToString();
 }

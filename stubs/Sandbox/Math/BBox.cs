@@ -33,13 +33,8 @@ public struct BBox : IEquatable<BBox>
 		p.z >= Mins.z - epsilon && p.z <= Maxs.z + epsilon;
 	public readonly bool Overlaps( BBox o ) =>
 		Mins.x <= o.Maxs.x && Maxs.x >= o.Mins.x && Mins.y <= o.Maxs.y && Maxs.y >= o.Mins.y && Mins.z <= o.Maxs.z && Maxs.z >= o.Mins.z;
-	public readonly BBox Translate( Vector3 offset ) => new( Mins + offset, Maxs + offset );
 	public readonly BBox Grow( float skin ) => new( Mins - skin, Maxs + skin );
 	public readonly Vector3 ClosestPoint( Vector3 p ) => Vector3.Max( Mins, Vector3.Min( Maxs, p ) );
-
-	public static BBox operator +( BBox b, Vector3 offset ) => b.Translate( offset );
-	public static bool operator ==( BBox x, BBox y ) => x.Equals( y );
-	public static bool operator !=( BBox x, BBox y ) => !x.Equals( y );
 
 	public readonly bool Equals( BBox o ) => Mins == o.Mins && Maxs == o.Maxs;
 	public override readonly bool Equals( object obj ) => obj is BBox o && Equals( o );

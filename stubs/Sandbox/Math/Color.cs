@@ -40,9 +40,6 @@ public struct Color : IEquatable<Color>
 		return new( x.r + (y.r - x.r) * frac, x.g + (y.g - x.g) * frac, x.b + (y.b - x.b) * frac, x.a + (y.a - x.a) * frac );
 	}
 
-	public static Color operator *( Color c, float f ) => new( c.r * f, c.g * f, c.b * f, c.a * f );
-	public static bool operator ==( Color x, Color y ) => x.Equals( y );
-	public static bool operator !=( Color x, Color y ) => !x.Equals( y );
 	public static implicit operator Color( string hex ) => Parse( hex ) ?? White;
 
 	public readonly bool Equals( Color o ) => r == o.r && g == o.g && b == o.b && a == o.a;

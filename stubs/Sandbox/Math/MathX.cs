@@ -10,7 +10,6 @@ public static class MathX
 	}
 	public static float LerpTo( float from, float to, float frac, bool clamp = true ) => Lerp( from, to, frac, clamp );
 	public static float Clamp( float v, float min, float max ) => v < min ? min : v > max ? max : v;
-	public static int Clamp( int v, int min, int max ) => v < min ? min : v > max ? max : v;
 	/// <summary>Maps value from [oldLow, oldHigh] to [newLow, newHigh].</summary>
 	public static float Remap( float value, float oldLow, float oldHigh, float newLow = 0, float newHigh = 1, bool clamp = true )
 	{

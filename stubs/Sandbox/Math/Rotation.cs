@@ -15,9 +15,6 @@ public struct Angles : IEquatable<Angles>
 	public readonly Angles WithPitch( float v ) => new( v, yaw, roll );
 
 	public static Angles operator +( Angles a, Angles b ) => new( a.pitch + b.pitch, a.yaw + b.yaw, a.roll + b.roll );
-	public static Angles operator -( Angles a, Angles b ) => new( a.pitch - b.pitch, a.yaw - b.yaw, a.roll - b.roll );
-	public static bool operator ==( Angles a, Angles b ) => a.Equals( b );
-	public static bool operator !=( Angles a, Angles b ) => !a.Equals( b );
 	public static implicit operator Rotation( Angles a ) => a.ToRotation();
 	public static implicit operator Angles( Rotation r ) => r.Angles();
 
@@ -54,7 +51,6 @@ public struct Rotation : IEquatable<Rotation>
 			cy * cp * cr + sy * sp * sr );
 	}
 	public static Rotation FromPitch( float deg ) => From( deg, 0, 0 );
-	public static Rotation FromYaw( float deg ) => From( 0, deg, 0 );
 	public static Rotation FromAxis( Vector3 axis, float degrees )
 	{
 		var n = axis.Normal;
@@ -110,11 +106,9 @@ public struct Rotation : IEquatable<Rotation>
 	public readonly Rotation Inverse => new( -x, -y, -z, w );
 
 	public readonly Vector3 Forward => this * Vector3.Forward;
-	public readonly Vector3 Backward => this * Vector3.Backward;
 	public readonly Vector3 Left => this * Vector3.Left;
 	public readonly Vector3 Right => this * Vector3.Right;
 	public readonly Vector3 Up => this * Vector3.Up;
-	public readonly Vector3 Down => this * Vector3.Down;
 
 	public readonly Angles Angles()
 	{

@@ -25,9 +25,6 @@ public struct Transform : IEquatable<Transform>
 	public readonly Transform WithPosition( Vector3 p ) => new( p, Rotation, Scale );
 	public readonly Transform WithRotation( Rotation r ) => new( Position, r, Scale );
 
-	public static bool operator ==( Transform a, Transform b ) => a.Equals( b );
-	public static bool operator !=( Transform a, Transform b ) => !a.Equals( b );
-
 	public readonly bool Equals( Transform o ) => Position == o.Position && Rotation == o.Rotation && Scale == o.Scale;
 	public override readonly bool Equals( object obj ) => obj is Transform o && Equals( o );
 	public override readonly int GetHashCode() => HashCode.Combine( Position, Rotation, Scale );

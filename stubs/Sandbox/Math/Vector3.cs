@@ -6,7 +6,6 @@ public struct Vector3 : IEquatable<Vector3>
 	public Vector3( float x, float y, float z ) { this.x = x; this.y = y; this.z = z; }
 
 	public static readonly Vector3 Zero = new( 0, 0, 0 );
-	public static readonly Vector3 One = new( 1, 1, 1 );
 	public static readonly Vector3 Up = new( 0, 0, 1 );
 	public static readonly Vector3 Down = new( 0, 0, -1 );
 	public static readonly Vector3 Forward = new( 1, 0, 0 );
@@ -35,8 +34,6 @@ public struct Vector3 : IEquatable<Vector3>
 
 	public readonly float Distance( Vector3 o ) => (o - this).Length;
 	public readonly float Dot( Vector3 o ) => Dot( this, o );
-	public readonly Vector3 WithX( float v ) => new( v, y, z );
-	public readonly Vector3 WithY( float v ) => new( x, v, z );
 	public readonly Vector3 WithZ( float v ) => new( x, y, v );
 
 	public static float Dot( Vector3 a, Vector3 b ) => a.x * b.x + a.y * b.y + a.z * b.z;
@@ -83,12 +80,8 @@ public struct Vector3Int : IEquatable<Vector3Int>
 	public Vector3Int( int x, int y, int z ) { this.x = x; this.y = y; this.z = z; }
 
 	public static Vector3Int operator +( Vector3Int a, Vector3Int b ) => new( a.x + b.x, a.y + b.y, a.z + b.z );
-	public static Vector3Int operator -( Vector3Int a, Vector3Int b ) => new( a.x - b.x, a.y - b.y, a.z - b.z );
-	public static Vector3Int operator *( Vector3Int a, int f ) => new( a.x * f, a.y * f, a.z * f );
 	public static Vector3 operator *( Vector3Int a, float f ) => new( a.x * f, a.y * f, a.z * f );
 	public static implicit operator Vector3( Vector3Int v ) => new( v.x, v.y, v.z );
-	public static bool operator ==( Vector3Int a, Vector3Int b ) => a.Equals( b );
-	public static bool operator !=( Vector3Int a, Vector3Int b ) => !a.Equals( b );
 
 	public readonly bool Equals( Vector3Int o ) => x == o.x && y == o.y && z == o.z;
 	public override readonly bool Equals( object obj ) => obj is Vector3Int o && Equals( o );
@@ -103,17 +96,8 @@ public struct Vector2 : IEquatable<Vector2>
 
 	public Vector2( float x, float y ) { this.x = x; this.y = y; }
 
-	public readonly float Length => MathF.Sqrt( x * x + y * y );
-
-	public static Vector2 operator +( Vector2 a, Vector2 b ) => new( a.x + b.x, a.y + b.y );
-	public static Vector2 operator -( Vector2 a, Vector2 b ) => new( a.x - b.x, a.y - b.y );
 	public static Vector2 operator *( Vector2 a, float f ) => new( a.x * f, a.y * f );
-	public static Vector2 operator *( float f, Vector2 a ) => new( a.x * f, a.y * f );
-	public static Vector2 operator /( Vector2 a, float f ) => new( a.x / f, a.y / f );
 	public static Vector2 operator /( Vector2 a, Vector2 b ) => new( a.x / b.x, a.y / b.y );
-	public static bool operator ==( Vector2 a, Vector2 b ) => a.Equals( b );
-	public static bool operator !=( Vector2 a, Vector2 b ) => !a.Equals( b );
-	public static implicit operator Vector2( float f ) => new( f, f );
 
 	public readonly bool Equals( Vector2 o ) => x == o.x && y == o.y;
 	public override readonly bool Equals( object obj ) => obj is Vector2 o && Equals( o );

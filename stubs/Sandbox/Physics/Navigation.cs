@@ -58,9 +58,6 @@ public class ModelPhysics : Component
 		public Rigidbody Component { get; init; }
 	}
 
-	[Property] public Model Model { get; set; }
-	[Property] public SkinnedModelRenderer Renderer { get; set; }
-
 	/// <summary>One body per Rigidbody on this object and below (no skeleton here).</summary>
 	public List<Body> Bodies => Components.GetAll<Rigidbody>( FindMode.EverythingInSelfAndDescendants ).Select( rb => new Body { Component = rb } ).ToList();
 

@@ -23,7 +23,6 @@ public class Rigidbody : Component
 public class PhysicsBody
 {
 	public Collider Collider { get; init; }
-	public GameObject GameObject => Collider?.GameObject;
 	public Rigidbody Component => Collider?.Rigidbody;
 	public float Mass => Component?.Mass ?? 0;
 

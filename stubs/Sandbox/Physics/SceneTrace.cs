@@ -6,9 +6,9 @@ public struct SceneTrace
 	readonly Scene scene;
 	Vector3 start, end;
 	float radius;
-	bool hitTriggers, ignoreDynamic, ignoreStatic, useHitboxes;
-	List<GameObject> ignoreHierarchies, ignoreObjects;
-	string[] anyTags, allTags, withoutTags;
+	bool hitTriggers, ignoreDynamic, useHitboxes;
+	List<GameObject> ignoreHierarchies;
+	string[] anyTags, withoutTags;
 
 	public SceneTrace( Scene scene ) : this() { this.scene = scene; }
 
@@ -16,19 +16,14 @@ public struct SceneTrace
 	public readonly SceneTrace Ray( global::Ray ray, float distance ) => Ray( ray.Position, ray.Project( distance ) );
 	public readonly SceneTrace Sphere( float radius, Vector3 from, Vector3 to ) => Ray( from, to ).Radius( radius );
 	public readonly SceneTrace Sphere( float radius, global::Ray ray, float distance ) => Ray( ray, distance ).Radius( radius );
-	/// <summary>A box sweep, approximated by a sphere that encloses the box.</summary>
-	public readonly SceneTrace Box( Vector3 extents, Vector3 from, Vector3 to ) => Ray( from, to ).Radius( extents.Length * 0.5f );
 	public readonly SceneTrace Radius( float radius ) => this with { radius = radius };
 
 	public readonly SceneTrace IgnoreGameObjectHierarchy( GameObject go ) => this with { ignoreHierarchies = [.. ignoreHierarchies ?? [], go] };
-	public readonly SceneTrace IgnoreGameObject( GameObject go ) => this with { ignoreObjects = [.. ignoreObjects ?? [], go] };
 	public readonly SceneTrace WithAnyTags( params string[] tags ) => this with { anyTags = tags };
-	public readonly SceneTrace WithAllTags( params string[] tags ) => this with { allTags = tags };
 	public readonly SceneTrace WithoutTags( params string[] tags ) => this with { withoutTags = tags };
 	public readonly SceneTrace UseHitboxes( bool use = true ) => this with { useHitboxes = use };
 	public readonly SceneTrace HitTriggers() => this with { hitTriggers = true };
 	public readonly SceneTrace IgnoreDynamic() => this with { ignoreDynamic = true };
-	public readonly SceneTrace IgnoreStatic() => this with { ignoreStatic = true };
 
 	/// <summary>The nearest hit, or a result with Hit false that ends at the end point.</summary>
 	public readonly SceneTraceResult Run() => RunAll().DefaultIfEmpty( Miss() ).First();
@@ -77,15 +72,12 @@ public struct SceneTrace
 	readonly bool Accepts( Collider c )
 	{
 		if ( !c.IsValid() || (c.IsTrigger && !hitTriggers) ) return false;
-		var dynamic = c.IsDynamic;
-		if ( (dynamic && ignoreDynamic) || (!dynamic && ignoreStatic) ) return false;
+		if ( c.IsDynamic && ignoreDynamic ) return false;
 		var go = c.GameObject;
-		if ( ignoreObjects?.Contains( go ) == true ) return false;
 		if ( ignoreHierarchies is not null )
 			for ( var p = go; p is not null; p = p.Parent )
 				if ( ignoreHierarchies.Contains( p ) ) return false;
 		if ( anyTags is { Length: > 0 } && !anyTags.Any( t => HasTag( go, t ) ) ) return false;
-		if ( allTags is { Length: > 0 } && !allTags.All( t => HasTag( go, t ) ) ) return false;
 		if ( withoutTags is { Length: > 0 } && withoutTags.Any( t => HasTag( go, t ) ) ) return false;
 		return true;
 	}

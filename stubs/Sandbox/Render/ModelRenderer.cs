@@ -3,7 +3,6 @@ namespace Sandbox;
 
 public class ModelRenderer : Component
 {
-	[Property] public Model Model { get; set; }
 	[Property] public Color Tint { get; set; } = Color.White;
 }
 
@@ -20,10 +19,6 @@ public class SkinnedModelRenderer : ModelRenderer
 	public Action<SceneModel.FootstepEvent> OnFootstepEvent { get; set; }
 
 	public void Set( string name, bool value ) => Parameters[name] = value;
-	public void Set( string name, float value ) => Parameters[name] = value;
-	public void Set( string name, int value ) => Parameters[name] = value;
-	public void Set( string name, Vector3 value ) => Parameters[name] = value;
-	public void Set( string name, Rotation value ) => Parameters[name] = value;
 
 	/// <summary>World transform of the named attachment, or null when there is none.</summary>
 	public global::Transform? GetAttachment( string name ) =>
@@ -52,7 +47,7 @@ public class SceneModel : IValid
 		public float Volume;
 	}
 
-	public enum AnimTagStatus { Start, Fired, End }
+	public enum AnimTagStatus { Start }
 
 	public struct AnimTagEvent
 	{
@@ -67,6 +62,4 @@ public class RenderAttributes
 	public Dictionary<string, object> Values { get; } = new();
 
 	public void Set( string name, bool value ) => Values[name] = value;
-	public void Set( string name, float value ) => Values[name] = value;
-	public void Set( string name, Vector3 value ) => Values[name] = value;
 }

@@ -11,10 +11,6 @@ public struct SteamId : IEquatable<SteamId>
 	public override bool Equals( object obj ) => obj is SteamId s && Equals( s );
 	public override int GetHashCode() => Value.GetHashCode();
 	public override string ToString() => Value.ToString();
-
-	public static bool operator ==( SteamId a, SteamId b ) => a.Value == b.Value;
-	public static bool operator !=( SteamId a, SteamId b ) => a.Value != b.Value;
-	public static implicit operator long( SteamId id ) => id.Value;
 }
 
 /// <summary>
@@ -32,7 +28,6 @@ public class Connection
 	public static IReadOnlyList<Connection> All =>
 		(Application.IsDedicatedServer ? joined : joined.Prepend( Local )).ToList();
 
-	public Guid Id { get; } = Guid.NewGuid();
 	public string DisplayName { get; }
 	public SteamId SteamId { get; }
 	public float Ping { get; internal set; }

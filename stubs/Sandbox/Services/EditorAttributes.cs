@@ -57,9 +57,3 @@ public class ButtonAttribute : Attribute
 	public string Icon { get; }
 	public ButtonAttribute( string title = "", string icon = "" ) { Title = title; Icon = icon; }
 }
-
-[AttributeUsage( AttributeTargets.Property )]
-public class FilePathAttribute : Attribute
-{
-	public string Extension { get; set; }
-}

@@ -1,18 +1,17 @@
 // Stand-in for the engine's input, mouse, screen and user preferences.
 namespace Sandbox;
 
-public enum InputGlyphSize { Small, Medium, Large }
+public enum InputGlyphSize { Small }
 
 /// <summary>
 /// Only the local connection has input. The host presses, holds and releases actions by name; one-frame
-/// states (Pressed, Released, a tap's Down, EscapePressed, AnalogLook) clear at the end of each frame.
+/// states (Pressed, a tap's Down, EscapePressed, AnalogLook) clear at the end of each frame.
 /// </summary>
 public static class Input
 {
 	static readonly HashSet<string> held = new( StringComparer.OrdinalIgnoreCase );
 	static readonly HashSet<string> tapped = new( StringComparer.OrdinalIgnoreCase );
 	static readonly HashSet<string> pressed = new( StringComparer.OrdinalIgnoreCase );
-	static readonly HashSet<string> released = new( StringComparer.OrdinalIgnoreCase );
 	static readonly Dictionary<string, Texture> glyphs = new( StringComparer.OrdinalIgnoreCase );
 
 	public static bool EscapePressed { get; set; }
@@ -21,7 +20,6 @@ public static class Input
 
 	public static bool Pressed( string action ) => pressed.Contains( action );
 	public static bool Down( string action ) => held.Contains( action ) || tapped.Contains( action );
-	public static bool Released( string action ) => released.Contains( action );
 
 	public static Texture GetGlyph( string action, InputGlyphSize size = InputGlyphSize.Small, bool outline = false )
 	{
@@ -44,18 +42,16 @@ public static class Input
 		held.Add( action );
 	}
 
-	/// <summary>Host facing: Released for one frame.</summary>
+	/// <summary>Host facing: no longer Down.</summary>
 	public static void Release( string action )
 	{
 		held.Remove( action );
-		released.Add( action );
 	}
 
 	internal static void EndFrame()
 	{
 		tapped.Clear();
 		pressed.Clear();
-		released.Clear();
 		EscapePressed = false;
 		AnalogLook = default;
 	}

@@ -18,6 +18,8 @@ public static class ResourceLibrary
 	static readonly HashSet<string> loadedExtensions = new( StringComparer.OrdinalIgnoreCase );
 	static int assemblyCount;
 
+	internal static readonly string Root = Path.Combine( AppContext.BaseDirectory, "Assets" );
+
 	static readonly JsonSerializerOptions json = new()
 	{
 		PropertyNameCaseInsensitive = true,
@@ -75,7 +77,7 @@ public static class ResourceLibrary
 
 		// The output's Assets folder, and those one level down (a part's own Assets kept under its folder name).
 		var roots = Directory.GetDirectories( AppContext.BaseDirectory ).SelectMany( d => Directory.GetDirectories( d, "Assets" ) )
-			.Prepend( Path.Combine( AppContext.BaseDirectory, "Assets" ) ).Where( Directory.Exists );
+			.Prepend( Root ).Where( Directory.Exists );
 
 		var files = new List<(GameResource, string)>();
 		foreach ( var root in roots )

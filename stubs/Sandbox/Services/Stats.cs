@@ -40,7 +40,6 @@ public static class Leaderboards
 		internal Board2( string stat ) { this.stat = stat; }
 
 		public void SetAggregationMax() => max = true;
-		public void SetAggregationSum() => max = false;
 		public void SetSortDescending() { }
 		public void SetCountryAuto() { }
 

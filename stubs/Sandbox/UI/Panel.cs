@@ -95,12 +95,6 @@ public class Panel : IValid
 
 	public bool HasClass( string name ) => classes.Contains( name );
 
-	public void SetClass( string name, bool active )
-	{
-		if ( active ) AddClass( name );
-		else RemoveClass( name );
-	}
-
 	/// <summary>Adds the class and removes it again after the given seconds.</summary>
 	public void FlashClass( string name, float seconds )
 	{
@@ -232,7 +226,6 @@ public class Panel : IValid
 
 public enum LengthUnit
 {
-	Pixels,
 	Percentage
 }
 
@@ -242,8 +235,6 @@ public struct Length
 	public LengthUnit Unit { get; set; }
 
 	public static Length Percent( float value ) => new() { Value = value, Unit = LengthUnit.Percentage };
-	public static Length Pixels( float value ) => new() { Value = value, Unit = LengthUnit.Pixels };
-	public static implicit operator Length( float pixels ) => Pixels( pixels );
 	public override string ToString() => Unit == LengthUnit.Percentage ? $"{Value}%" : $"{Value}px";
 }
 
@@ -252,10 +243,6 @@ public class Styles
 {
 	public Length? Left { get; set; }
 	public Length? Top { get; set; }
-	public Length? Right { get; set; }
-	public Length? Bottom { get; set; }
-	public Length? Width { get; set; }
-	public Length? Height { get; set; }
 }
 
 [AttributeUsage( AttributeTargets.Class, AllowMultiple = true )]
