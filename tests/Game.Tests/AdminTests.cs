@@ -1,14 +1,15 @@
 using Fortwars;
+using Sandbox.UI;
 
 namespace GameTests;
 
 public class AdminTests
 {
 	[Fact]
-	public void A_player_who_is_no_developer_is_refused_every_admin_command_and_nothing_changes()
+	public void A_player_who_is_no_developer_gets_an_empty_admin_menu_and_is_refused_every_admin_command()
 	{
 		var output = World.Fresh();
-		World.Map( "fortwars" );
+		var scene = World.Map( "fortwars" );
 		World.Join( "bob" );
 		EngineHost.Tick( 6 );
 		var game = World.System;
@@ -22,6 +23,12 @@ public class AdminTests
 		var ball = Game.ActiveScene.GetAll<RollerMine>().Single();
 		ball.WorldPosition = new Vector3( 1000, 0, 24 );
 		GameObject.Clone( "prefabs/props/crate.prefab" ).WorldPosition = new Vector3( -1000, 0, 0 );
+
+		// The menu key opens nothing: no title, no buttons.
+		Input.Press( "AdminMenu" );
+		EngineHost.Tick( 0.1f );
+		Assert.DoesNotContain( "MENU", UiHost.Dump( scene ) );
+		Assert.False( UiHost.Click( scene, "Reset Game" ) );
 
 		string[] commands = ["gm_reset_players", "gm_reset_ball", "gm_reset_game", "gm_stage_advance", "prop_remove_all", "give_propgun", "give_physgun", "god", "noclip"];
 		foreach ( var command in commands ) HostConsole.Execute( command );

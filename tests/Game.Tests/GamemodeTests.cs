@@ -1,4 +1,5 @@
 using Fortwars;
+using Sandbox.UI;
 
 namespace GameTests;
 
@@ -112,9 +113,9 @@ public class GamemodeTests
 	}
 
 	[Fact]
-	public void A_gun_game_kill_advances_the_killer_to_the_next_weapon()
+	public void A_gun_game_kill_advances_the_killer_to_the_next_weapon_and_a_kill_with_the_last_wins()
 	{
-		var mode = Start<GunGame>( "gungame", "bob" );
+		var mode = Start<GunGame>( "gungame", Enumerable.Range( 1, 14 ).Select( x => $"p{x}" ).ToArray() );
 		EngineHost.Tick( 6 );
 		Assert.Equal( "pistol", Me.Inventory.ItemsData.Single().ResourceName );
 
@@ -122,5 +123,55 @@ public class GamemodeTests
 		Assert.Equal( 1, mode.GetPlayerLevel( Me ) );
 		Assert.Equal( "pistolsilenced", Me.Inventory.ItemsData.Single().ResourceName );
 		Assert.Equal( 0, mode.GetPlayerLevel( Other( 1 ) ) );
+
+		// A kill of a new victim at each level, up to the last weapon: a kill with it wins the round.
+		for ( var i = 2; i < mode.GetMaxLevel(); i++ )
+			Kill( Other( i ), Me.GameObject );
+		Assert.Equal( "samauri", Me.Inventory.ItemsData.Single().ResourceName );
+		Assert.Equal( GameSystem.GameState.Playing, World.System.State );
+		Kill( Other( 14 ), Me.GameObject );
+		Assert.Equal( GameSystem.GameState.Ending, World.System.State );
+		Assert.Contains( "Player wins Gun Game!", Popups );
+		Assert.Equal( 1, Stat( "wins" ) );
+	}
+
+	[Fact]
+	public void A_team_deathmatch_round_is_won_by_the_team_whose_kills_reach_KillsToWin()
+	{
+		var mode = Start<TDM>( "tdm", "bob", "carol", "dave" );
+		mode.KillsToWin = 2;
+		EngineHost.Tick( 6 );
+		var team = Me.TeamComponent.Team;
+		var players = Game.ActiveScene.GetAll<PlayerController>().ToList();
+		var mate = players.Single( x => x != Me && x.TeamComponent.Team == team );
+		var foes = players.Where( x => x.TeamComponent.Team != team ).ToList();
+
+		// Kills add up over the team.
+		Kill( foes[0], Me.GameObject );
+		Assert.Equal( GameSystem.GameState.Playing, World.System.State );
+		Kill( foes[1], mate.GameObject );
+		Assert.Equal( GameSystem.GameState.Ending, World.System.State );
+		Assert.Contains( $"{team} wins with 2 kills!", Popups );
+		Assert.Equal( 1, Stat( "TDM-wins" ) );
+	}
+
+	[Fact]
+	public void A_sandbox_class_pick_gives_the_tools_and_a_placed_prop_is_counted()
+	{
+		Start<SandboxGamemode>( "sandbox", "bob" );
+		EngineHost.Tick( 6 );
+		var scene = Game.ActiveScene;
+		Assert.True( UiHost.Click( scene, "Neo" ) );
+		Assert.True( UiHost.Click( scene, "Select" ) );
+		Assert.Equal( ["neogun", "propgunsandbox", "physgun", "gravgun"], Me.Inventory.ItemsData.Select( x => x.ResourceName ) );
+
+		HostConsole.Execute( "put Player -1500 0 0" );
+		Input.Press( "Slot2" );
+		Input.AnalogLook = new Angles( 45, 0, 0 );
+		EngineHost.Tick( 0.05f );
+		Input.Press( "attack1" );
+		EngineHost.Tick( 1 );
+		Assert.Single( scene.GetAll<FortwarsProp>(), x => x.OwningPlayer == Me );
+		Assert.Contains( $"1 / {World.System.CustomPropLimit}", UiHost.Dump( scene ) );
 	}
 }

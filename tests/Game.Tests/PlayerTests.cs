@@ -216,4 +216,64 @@ public class PlayerTests
 		me.HealthComponent.TakeDamage( bob.GameObject, 500 );
 		Assert.Equal( (0, 2), (streak.CurrentStreak, streak.HighestStreak) );
 	}
+
+	[Fact]
+	public void Neo_leaps_only_in_the_air_Ninja_and_Slide_only_from_the_ground_Samurai_anywhere()
+	{
+		World.Fresh();
+		World.Map( "deathmatch" );
+		EngineHost.Tick( 0.1f );
+		var me = World.Player( Connection.Local );
+		var body = me.shrimpleCharacterController;
+		// (class, usable on the ground, usable in the air): Ninja leaps up, the others along the view (+x).
+		foreach ( var (name, ground, air) in new[] { ("neo", false, true), ("ninja", true, false), ("samurai", true, true), ("slide", true, false) } )
+		{
+			me.Inventory.AddClass( Class( name ) );
+			foreach ( var inAir in new[] { false, true } )
+			{
+				me.SetWorld( new Transform( new Vector3( -1000, 0, 0 ) ) );
+				EngineHost.Tick( 0.1f );
+				if ( inAir ) Input.Press( "jump" );
+				EngineHost.Tick( 0.1f );
+				me.AbilityBar = 100;
+				Input.Press( "ActivateAbility" );
+				EngineHost.Tick( 0.05f );
+				var used = inAir ? air : ground;
+				Assert.Equal( used, (name == "ninja" ? body.Velocity.z : body.Velocity.x) > 400 );
+				Assert.Equal( used, me.AbilityBar < 60 );
+			}
+		}
+	}
+
+	[Fact]
+	public void The_scoreboard_shows_while_score_is_held_and_esc_opens_the_pause_menu_with_its_leaderboard_and_about()
+	{
+		World.Fresh();
+		var scene = World.Map( "fortwars" );
+		World.Join( "bob" );
+		EngineHost.Tick( 6 );
+		string Ui() => UiHost.Dump( scene );
+
+		Input.Hold( "score" );
+		EngineHost.Tick( 0.05f );
+		Assert.Contains( "Blue Team", Ui() );
+		Input.Release( "score" );
+		EngineHost.Tick( 0.05f );
+		Assert.DoesNotContain( "Blue Team", Ui() );
+
+		Assert.DoesNotContain( "Resume", Ui() );
+		HostConsole.Execute( "esc" );
+		EngineHost.Tick( 0.05f );
+		Assert.Contains( "Resume", Ui() );
+		Assert.True( UiHost.Click( scene, "Leaderboards" ) );
+		Assert.True( UiHost.Click( scene, "About" ) );
+		EngineHost.Tick( 0.05f );
+		Assert.Contains( "Leaderboard - Kills", Ui() );
+		Assert.Contains( "Ball time held to win: 5 min", Ui() );
+
+		HostConsole.Execute( "esc" );
+		EngineHost.Tick( 0.05f );
+		Assert.DoesNotContain( "Resume", Ui() );
+		Assert.DoesNotContain( "Leaderboard - Kills", Ui() );
+	}
 }

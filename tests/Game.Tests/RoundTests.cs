@@ -1,5 +1,7 @@
 using Fortwars;
+using Host;
 using Sandbox.Events;
+using Sandbox.UI;
 
 namespace GameTests;
 
@@ -70,5 +72,35 @@ public class RoundTests
 		Assert.All( Game.ActiveScene.GetAll<PlayerController>(), x => Assert.Equal( Team.None, TeamOf( x ) ) );
 		Assert.Equal( ["waiting", "build", "fight", "win Red", "end", "waiting"], seen.Events );
 		Assert.Contains( "Game state: Ended", output.ToString() );
+	}
+
+	[Fact]
+	public void A_round_starts_from_the_main_menu_picks_and_a_dedicated_server_loads_the_override_map_or_main()
+	{
+		World.Fresh();
+		var scene = EngineHost.LoadScene( GameSetup.MenuScene );
+		foreach ( var text in new[] { "Start Server", "Team Deathmatch", "quad", "START SERVER" } )
+			Assert.True( UiHost.Click( scene, text ), text );
+		World.Join( "bob" );
+		EngineHost.Tick( 6 );
+		Assert.IsType<TDM>( GameSystem.GetGamemode() );
+		Assert.Contains( scene.GetAll<TeamSpawnPoint>(), x => x.Team == Team.Yellow );
+		Assert.Equal( GameSystem.GameState.Playing, World.System.State );
+
+		// A dedicated server has no menu: it loads the map fw.dedi.mapoverride names, an unknown one lists the maps and loads main.
+		Sandbox.Application.IsDedicatedServer = true;
+		try
+		{
+			foreach ( var (name, map) in new[] { ("quad", "quad"), ("nowhere", "main") } )
+			{
+				var output = World.Fresh();
+				HostConsole.Execute( $"fw.dedi.mapoverride {name}" );
+				EngineHost.LoadScene( GameSetup.StartupScene );
+				Assert.Equal( $"maps/data/{map}.mapinfo", GameSystemManager.GetMapInfo()?.ResourcePath );
+				Assert.Equal( map == "quad", Game.ActiveScene.GetAll<TeamSpawnPoint>().Any( x => x.Team == Team.Yellow ) );
+				Assert.Equal( map == "main", output.ToString().Contains( "[warning] Valid Map: maps/data/quad.mapinfo" ) );
+			}
+		}
+		finally { Sandbox.Application.IsDedicatedServer = false; }
 	}
 }
