@@ -83,17 +83,17 @@ public class DrillGear : Equipment
 	}
 
 	[Rpc.Broadcast( NetFlags.Reliable )]
-	public void CreateImpactEffect()
+	public void CreateImpactEffect( GameObject effect )
 	{
 		// Only other clients build their copy here, at the world gear attachment; the owner
 		// already spawned its own in RenderImpact.
-		if ( !IsProxy ) return;
+		if ( !IsProxy || !effect.IsValid() ) return;
 		
 		if ( _impactEffect.IsValid() )
 			_impactEffect.GameObject.DestroyImmediate();
 		
 		var muzzleAttch = ( Owner?.WorldGear?.GetAttachment( "drill" ) ?? global::Transform.Zero );
-		var go = BlockImpact.Clone();
+		var go = effect.Clone();
 		go.BreakFromPrefab();
 		go.SetParent( GameObject, true );
 		go.WorldPosition = muzzleAttch.Position;
@@ -236,7 +236,7 @@ public class DrillGear : Equipment
 		else if ( _stopSpin )
 			IsSpinning = false;
 		
-		if ( IsSpinning )
+		if ( IsSpinning && DrillCapacity > 0 )
 		{
 			if(DrillCapacity <= 0) return;
 			// Drill Capacity Decrease After Holding
@@ -335,7 +335,7 @@ public class DrillGear : Equipment
 			_impactEffect = effectClone.Components.Get<ParticleEffect>( true );
 			UpdateImpactEffect();
 		}
-		CreateImpactEffect();
+		CreateImpactEffect( effect );
 	}
 	
 	protected override void OnUpdate()

@@ -17,7 +17,7 @@ public static class MathB
 	[Description( "Approaches 1 but never reaches it as the inputNumber increases" )]
 	public static int ExponentialDecay( int inputNumber, float decayRate )
 	{
-		return 1 - (int)Math.Exp( -decayRate * inputNumber );
+		return (int)(1 - Math.Exp( -decayRate * inputNumber ));
 	}
 
 	[Description( "Round to nearest int" )]

@@ -68,6 +68,13 @@ public class BnbTests
 		var charge = drill.DrillCapacity;
 		EngineHost.Tick( 3f );
 		Assert.True( drill.DrillCapacity > charge );
+
+		// Held on with the charge gone, the drill winds down and no longer slows the player.
+		Input.Hold( "Primary" );
+		EngineHost.Tick( 1f );
+		drill.DrillCapacity = 0;
+		EngineHost.Tick( 2f );
+		Assert.Equal( 1f, drill.MoveSpeedScale );
 	}
 
 	[Fact]
@@ -165,6 +172,9 @@ public class BnbTests
 		Assert.Equal( 0, MathB.WrapAround( -4, 4 ) );
 		Assert.Equal( 1, MathB.WrapAround( 5, 4 ) );
 		Assert.Equal( 2, MathB.WrapAround( 2, 4 ) );
+
+		// The integer decay stays below 1, as the float one does.
+		Assert.Equal( 0, MathB.ExponentialDecay( 1, 1f ) );
 
 		// In range: the low arc of speed 20 over 20 units under gravity 10 is about 15 degrees, 1.04 s.
 		var low = MathB.CalculateLaunchDirection( Vector3.Zero, new Vector3( 20, 0, 0 ), 20, 10, true, out var time );

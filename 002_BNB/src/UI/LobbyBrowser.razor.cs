@@ -29,8 +29,9 @@ public partial class LobbyBrowser : Panel
 		if ( IsQuerying ) return;
 		IsQuerying = true;
 
-		var lobbies = await Networking.QueryLobbies();
-		IsQuerying = false;
+		List<LobbyInformation> lobbies;
+		try { lobbies = await Networking.QueryLobbies(); }
+		finally { IsQuerying = false; }
 
 		// Old entries stay visible until new results arrive.
 		_lobbies.Clear();
