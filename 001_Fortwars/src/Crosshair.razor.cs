@@ -25,8 +25,8 @@ public class Crosshair : PanelComponent
 		builder.OpenElement( 0, "root", null );
 		builder.OpenElement( 1, "div", null );
 		builder.AddAttribute( 2, "class", "title" );
-		// With Csize 100 this gives "background-size: 100 px;".
-		builder.AddAttribute( 3, "style", "background-image: url(\\UI\\Images\\" + CFileName + "); background-size: " + Csize.ToString() + " px;" );
+		// With Csize 100 this gives "background-size: 100px;".
+		builder.AddAttribute( 3, "style", "background-image: url(\\UI\\Images\\" + CFileName + "); background-size: " + Csize.ToString() + "px;" );
 		builder.CloseElement();
 		builder.CloseElement();
 	}

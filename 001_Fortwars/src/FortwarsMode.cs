@@ -26,7 +26,7 @@ public sealed class FortwarsMode : Gamemode
 	public override bool DestroySpawnPointIfSet() => IsFighting;
 	public override bool UseTeamSpawnPoints() => true;
 	
-	private PlayingState _currentPlayingState = PlayingState.Building;
+	private PlayingState _currentPlayingState = PlayingState.None;
 	/// <summary>
 	/// The setter runs on every peer that receives the synced value, but each On* handler returns
 	/// early off the host, so clients only log and set their own timer.

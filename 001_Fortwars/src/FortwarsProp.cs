@@ -130,7 +130,7 @@ public sealed class FortwarsProp : Prop, ICollisionListener, IGameEventHandler<O
 	private bool ShouldPreventTeamDamage( GameObject targetRoot )
 	{
 		var targetPlayer = targetRoot.Components.Get<PlayerController>();
-		if ( targetPlayer == OwningPlayer )
+		if ( targetPlayer.IsValid() && targetPlayer == OwningPlayer )
 			return true;
 
 		if ( OwningPlayer.IsValid() && targetPlayer.IsValid() )

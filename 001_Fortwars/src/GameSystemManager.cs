@@ -82,8 +82,8 @@ public sealed class GameSystemManager : GameObjectSystem<GameSystemManager>, ISc
 
 		var options = new SceneLoadOptions();
 		options.SetScene( mapInfo.MapScene );
-		// Additive, so objects already in the current scene are kept alongside the map scene.
-		options.IsAdditive = true;
+		// Not additive, so the map scene replaces the current scene and its objects.
+		options.IsAdditive = false;
 		Game.ChangeScene( options );
 	}
 	

@@ -212,9 +212,11 @@ public sealed class GunGame : Gamemode, IGameEventHandler<PlayerDeath>
 		GiveWeaponForLevel( player, level );
 	}
 
-	[Rpc.Owner( NetFlags.Reliable )]
+	[Rpc.Broadcast( NetFlags.Reliable )]
 	private void ShowProgressNotification( PlayerController player, int level, string weaponName )
 	{
+		// Shown only on the client of the player who levelled up.
+		if ( !player.IsValid() || player.IsProxy ) return;
 		Log.Info( $"Level {level + 1}/{WeaponProgression.Count}: {weaponName}" );
 	}
 

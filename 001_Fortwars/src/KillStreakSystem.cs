@@ -84,7 +84,7 @@ public sealed class KillStreakTracker : Component, IGameEventHandler<PlayerDeath
 
 				// The name is read from the network owner on the calling side and passed in, so
 				// every client logs the same display name.
-				BroadcastKillStreakAnnouncement( name, playerController.Network.Owner.DisplayName, announceSound );
+				BroadcastKillStreakAnnouncement( name, playerController.Network.Owner.DisplayName, announceSound, CurrentStreak );
 				break;
 			}
 		}
@@ -125,7 +125,7 @@ public sealed class KillStreakTracker : Component, IGameEventHandler<PlayerDeath
 	}
 
 	[Rpc.Broadcast]
-	private void BroadcastKillStreakAnnouncement( string streakName, string playerName, SoundEvent soundEvent )
+	private void BroadcastKillStreakAnnouncement( string streakName, string playerName, SoundEvent soundEvent, int streak )
 	{
 		// Sound properties may be left unassigned in the editor, and the switch returns null for
 		// counts without a sound.
@@ -134,9 +134,9 @@ public sealed class KillStreakTracker : Component, IGameEventHandler<PlayerDeath
 			Sound.Play( soundEvent );
 		}
 
-		// This runs on every client, so it reads each client's synced copy of CurrentStreak; the
-		// streakName argument is what reaches all clients with the call itself.
-		Scene.Dispatch( new KillStreakEvent(playerController, CurrentStreak, streakName) );
+		// This runs on every client; the streak count and name reach all clients with the call
+		// itself, so a client whose synced CurrentStreak lags still sends the announced count.
+		Scene.Dispatch( new KillStreakEvent(playerController, streak, streakName) );
 
 		// Log for debugging
 		Log.Info( $"{playerName} is on a {streakName}" );

@@ -189,7 +189,7 @@ namespace Fortwars
 			ragdollObj.Tags.Add("npc_ragdoll");
 			
 			// Copy bone transforms from animation helper if available
-			if (AnimationHelper.IsValid() && AnimationHelper.Target.IsValid() && Ragdoll.Components.TryGet<ModelPhysics>(out var modelPhysics))
+			if (AnimationHelper.IsValid() && AnimationHelper.Target.IsValid() && ragdollObj.Components.TryGet<ModelPhysics>(out var modelPhysics))
 			{
 				modelPhysics.CopyBonesFrom(AnimationHelper.Target, true);
 				
@@ -228,7 +228,7 @@ namespace Fortwars
 			ragdollObj.Tags.Add("npc_ragdoll");
 
 			// Copy bone transforms from animation helper if available
-			if (AnimationHelper.IsValid() && AnimationHelper.Target.IsValid() && Ragdoll.Components.TryGet<ModelPhysics>(out var modelPhysics))
+			if (AnimationHelper.IsValid() && AnimationHelper.Target.IsValid() && ragdollObj.Components.TryGet<ModelPhysics>(out var modelPhysics))
 			{
 				modelPhysics.CopyBonesFrom(AnimationHelper.Target, true);
 			}
@@ -257,7 +257,7 @@ namespace Fortwars
 				}
 			}
 			
-			// Runs on every instance, but ClearDestination acts only on the host.
+			// Reached through TakeDamage, an owner RPC, so this runs once; ClearDestination acts only on the host.
 			ClearDestination();
 			var currentGamemode = GameSystem.GetGamemode();
 			if (currentGamemode?.SpawnNetworkedRagdolls == true)

@@ -77,7 +77,7 @@ public static class GameSetup
 
 		BuildPlayer( Prefab( "prefabs/player.prefab" ) );
 
-		Prefab( "prefabs/gamemodes/fortwars.prefab" ).AddComponent<FortwarsMode>().CurrentPlayingState = FortwarsMode.PlayingState.None;
+		Prefab( "prefabs/gamemodes/fortwars.prefab" ).AddComponent<FortwarsMode>();
 		Prefab( "prefabs/gamemodes/tdm.prefab" ).AddComponent<TDM>();
 		Prefab( "prefabs/gamemodes/deathmatch.prefab" ).AddComponent<Deathmatch>();
 		Prefab( "prefabs/gamemodes/gungame.prefab" ).AddComponent<GunGame>();

@@ -62,7 +62,7 @@ public class ComponentTests
 	}
 
 	[Fact]
-	public void Spawn_protection_ends_after_its_time()
+	public void Spawn_protection_ends_after_its_time_and_the_damage_flash_fades()
 	{
 		var me = Me();
 		var health = me.HealthComponent;
@@ -75,5 +75,9 @@ public class ComponentTests
 		Assert.False( health.HasSpawnProtection );
 		health.TakeDamage( me.GameObject, 10 );
 		Assert.Equal( 90, health.Health );
+		var vignette = Game.ActiveScene.Camera.Components.Get<Vignette>();
+		Assert.Equal( Color.Red, vignette.Color );
+		EngineHost.Tick( 3 );
+		Assert.True( vignette.Color.a < 0.01f );
 	}
 }

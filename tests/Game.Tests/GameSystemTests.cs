@@ -79,6 +79,8 @@ public class GameSystemTests
 		EngineHost.Tick( game.EndTime + 0.5f );
 		Assert.IsType<TDM>( GameSystem.GetGamemode() );
 		Assert.Equal( quad, GameSystemManager.GetMapInfo() );
+		// The voted map replaces the old one.
+		Assert.Single( Game.ActiveScene.GetAll<Ballspawner>() );
 		Assert.Equal( GameSystem.GameState.Waiting, World.System.State );
 		Assert.All( World.System.Votes, x => Assert.Equal( 0, x ) );
 	}

@@ -47,6 +47,9 @@ public class RoundTests
 		EngineHost.Tick( World.System.BuildTime );
 		Assert.Equal( FortwarsMode.PlayingState.Fighting, mode.CurrentPlayingState );
 		Assert.Contains( "fight_alarm", output.ToString() );
+		// The ball, reset to its spawn as the fight began, moves freely again.
+		EngineHost.Tick( 0.2f );
+		Assert.True( Game.ActiveScene.GetAll<RollerMine>().Single().Rigidbody.MotionEnabled );
 
 		// A class and a kill streak from this round do not carry into the next.
 		me.Inventory.AddClass( ResourceLibrary.Get<PlayerClass>( "classes/juggernaut.class" ) );

@@ -8,6 +8,7 @@ public class Scene : GameObject
 	internal readonly List<GameObjectSystem> systems = new();
 	internal readonly List<(GameObjectSystem.Stage Stage, int Order, Action Action, string Name)> listeners = new();
 	NavMesh navMesh;
+	bool hostStarted;
 
 	internal Scene( bool createSystems ) : base( null, "Scene" )
 	{
@@ -43,9 +44,12 @@ public class Scene : GameObject
 		}
 
 		Lifecycle.Safe( () => build( this ) );
-		// Only a full load starts the host afresh; an additive load (a map into the running scene) does not.
-		if ( !additive )
+		// The host starts once, with its first full load; a later load (a map change) does not start it again.
+		if ( !additive && !hostStarted )
+		{
+			hostStarted = true;
 			foreach ( var startup in systems.OfType<ISceneStartup>().ToList() ) Lifecycle.Safe( startup.OnHostInitialize );
+		}
 		RunStage( GameObjectSystem.Stage.SceneLoaded );
 
 		var targets = GetAllComponents<Component.INetworkListener>().ToList();
