@@ -238,7 +238,6 @@ public class DrillGear : Equipment
 		
 		if ( IsSpinning && DrillCapacity > 0 )
 		{
-			if(DrillCapacity <= 0) return;
 			// Drill Capacity Decrease After Holding
 			if(_CapacityUse) 
 				DecreaseCharge();
