@@ -123,7 +123,7 @@ public class DrillGear : Equipment
 		{
 			if ( tr.Hitbox?.GameObject?.Components?.Get<UnitComponent>() is { IsValid: true } unit )
 			{
-				// Hit Damage stub (for weapon)
+				// Hit Damage (for weapon)
 				if ( _HitDelay && SpinSpeed >= SpinSpeedLimit )
 				{
 					unit.TryDamage( new DamageInfo()

@@ -80,7 +80,7 @@ public class DamageDisplay : Panel
 		// Retries while within 10 px of an existing number on both axes, giving up after 10
 		// attempts and keeping the last pick even if it overlaps.
 		while ( existingOffsets
-			.Any( o => Math.Abs( o.Item1 - xOffset) < 10 && Math.Abs( o.YOffset - yOffset) < 10 ) && attempts < 10 );
+			.Any( o => Math.Abs( o.XOffset - xOffset) < 10 && Math.Abs( o.YOffset - yOffset) < 10 ) && attempts < 10 );
 
 		activeDamageNumbers.Add( new DamageNumber
 		{

@@ -258,11 +258,11 @@ public sealed class FortwarsMode : Gamemode
 			x.ClearSelectedClass();
 			x.ClearAll();
 		
-			var propgun = ResourceLibrary.GetAll<WeaponData>().FirstOrDefault(a => a.ResourceName == "propgun");
+			var propgun = ResourceLibrary.GetAll<WeaponData>().FirstOrDefault(w => w.ResourceName == "propgun");
 			x.AddItem( propgun );
 			
 			
-			var physgun = ResourceLibrary.GetAll<WeaponData>().FirstOrDefault(b => b.ResourceName == "physgun");
+			var physgun = ResourceLibrary.GetAll<WeaponData>().FirstOrDefault(w => w.ResourceName == "physgun");
 			x.AddItem( physgun );
 			
 			x.OpenClassSelect();
@@ -293,12 +293,12 @@ public sealed class FortwarsMode : Gamemode
 			if ( x.SelectedClass != null )
 			{
 				x.AddItem( x.SelectedClass.WeaponData );
-				var gravgun = ResourceLibrary.GetAll<WeaponData>().FirstOrDefault(a => a.ResourceName == "gravgun");
+				var gravgun = ResourceLibrary.GetAll<WeaponData>().FirstOrDefault(w => w.ResourceName == "gravgun");
 				x.AddItem( gravgun );
 			}
 			else if ( x.SelectedClass == null )
 			{
-				var gravgun = ResourceLibrary.GetAll<WeaponData>().FirstOrDefault(b => b.ResourceName == "gravgun");
+				var gravgun = ResourceLibrary.GetAll<WeaponData>().FirstOrDefault(w => w.ResourceName == "gravgun");
 				x.AddItem( gravgun );
 			}
 		} );
@@ -320,10 +320,10 @@ public sealed class FortwarsMode : Gamemode
 		{
 			x.ClearAll();
 		
-			var propgun = ResourceLibrary.GetAll<WeaponData>().FirstOrDefault(a => a.ResourceName == "propgun");
+			var propgun = ResourceLibrary.GetAll<WeaponData>().FirstOrDefault(w => w.ResourceName == "propgun");
 			x.AddItem( propgun );
 			
-			var physgun = ResourceLibrary.GetAll<WeaponData>().FirstOrDefault(b => b.ResourceName == "physgun");
+			var physgun = ResourceLibrary.GetAll<WeaponData>().FirstOrDefault(w => w.ResourceName == "physgun");
 			x.AddItem( physgun );
 		} );
 
@@ -364,7 +364,7 @@ public sealed class FortwarsMode : Gamemode
 				x.AddItem( x.SelectedClass.WeaponData );
 			}
 			
-			var gravgun = ResourceLibrary.GetAll<WeaponData>().FirstOrDefault(a => a.ResourceName == "gravgun");
+			var gravgun = ResourceLibrary.GetAll<WeaponData>().FirstOrDefault(w => w.ResourceName == "gravgun");
 			x.AddItem( gravgun );
 		} );
 		

@@ -50,21 +50,20 @@ public sealed class FortwarsProp : Prop, ICollisionListener, IGameEventHandler<O
 		if ( IsProxy )
 			return;
 		// how much health does this prop have proportionally?
-		float healthPercentage = (float)Health / (float)propBaseHealth;
+		float healthPercentage = Health / propBaseHealth;
 
 
 		// * Cool logic to change entity's color depending on its health
 		// * Also added threshold so a tint change doesnt happen twice
 		if ( MathF.Abs( healthPercentage - PreviousHealthPercentage ) > HealthUpdateThreshold )
 		{
-			Color blackhealth = Color.Black;
-			Color newColor = Color.Lerp( blackhealth, propBaseColor, healthPercentage );
+			Color newColor = Color.Lerp( Color.Black, propBaseColor, healthPercentage );
 			TintChange( newColor );
 
 			PreviousHealthPercentage = healthPercentage;
 		}
 
-		// * Unfreezes props on the host if they are made with fwprop
+		// * Freezes props made with fwprop on the host while no one owns them
 		// * This enables prop physics for things like ease of building props
 		// * while making sure that no one can pull out the supports of a tower.
 		if ( Network.Owner is null && Rigidbody.IsValid() )

@@ -127,10 +127,9 @@ public sealed class GrenadeObject : Component, Component.ICollisionListener
 
 		CreateExplosion( ExplosionPrefab, WorldTransform);
 
-		var force = MaxForce;
 		// Records the blast so ragdolls created after this moment can still receive its force
 		// through ApplyRecentExplosionForces.
-		GameObjectSystem<GrenadeGameObjectSystem>.Current?.AddExplosion( WorldPosition, ExplosionRadius, force);
+		GameObjectSystem<GrenadeGameObjectSystem>.Current?.AddExplosion( WorldPosition, ExplosionRadius, MaxForce);
 
 		var trace = Scene.Trace.Sphere( ExplosionRadius, WorldPosition, WorldPosition )
 			.IgnoreGameObjectHierarchy( GameObject ).WithoutTags("map");
@@ -152,7 +151,7 @@ public sealed class GrenadeObject : Component, Component.ICollisionListener
 				// The player origin sits at the feet, so aim 64 units up for the line-of-sight and
 				// distance checks.
 				targetPos = enemyCheck.WorldPosition + Vector3.Up * 64f; // Offset to target chest area
-			} else if(enemyCheck?.Parent?.Components.TryGet<PlayerController>(out var player2) != true) {
+			} else if(enemyCheck?.Parent?.Components.TryGet<PlayerController>(out _) != true) {
 				// not a player, try to find rigidbody for better targeting
 				if(enemyCheck.Components.TryGet<Rigidbody>(out var rigidbody, FindMode.EverythingInSelfAndDescendants))
 				{

@@ -56,10 +56,10 @@ public sealed class GuidedProjectile : Component
 		var dir = (targetPos - WorldPosition).Normal;
 		var curVel = _rb.Velocity.Normal;
 		var angleToTarget = Vector3.GetAngle( curVel, dir );
-		var maxRotRad = TurnSpeed * Time.Delta;
+		var maxTurnAngle = TurnSpeed * Time.Delta;
 		// Fraction of the remaining angle allowed this frame: TurnSpeed 180 over a 0.01 s frame
-		// gives 1.8, so a 45 gap yields t = 0.04. Near-zero gaps snap to the target.
-		var t = angleToTarget > 0.001f ? MathX.Clamp( maxRotRad / angleToTarget, 0f, 1f ) : 1f;
+		// gives 1.8, so a 45 degree gap yields t = 0.04. Near-zero gaps snap to the target.
+		var t = angleToTarget > 0.001f ? MathX.Clamp( maxTurnAngle / angleToTarget, 0f, 1f ) : 1f;
 
 		var newDir = Vector3.Lerp( curVel, dir, t ).Normal;
 		_rb.Velocity = newDir * Speed;

@@ -10,7 +10,7 @@ public sealed class GunGame : Gamemode, IGameEventHandler<PlayerDeath>
 	/// Entries are matched against WeaponData resource names; an entry with no match leaves that
 	/// level empty-handed, and the list's length sets how many kills win.
 	/// </summary>
-	[Property, DescriptionAttribute( "The progression of weapons players must get kills with to win" )]
+	[Property, Description( "The progression of weapons players must get kills with to win" )]
 	public List<string> WeaponProgression{get;set;} = new()
 	{
 		"pistol",           // Level 0
@@ -157,7 +157,7 @@ public sealed class GunGame : Gamemode, IGameEventHandler<PlayerDeath>
 		base.OnPlayerSpawn( gameObject );
 	}
 
-	[DescriptionAttribute( "Handle player death events to progress weapon levels" )]
+	[Description( "Handle player death events to progress weapon levels" )]
 	void IGameEventHandler<PlayerDeath>.OnGameEvent( PlayerDeath eventArgs )
 	{
 		if ( !IsHost ) return;
@@ -220,7 +220,7 @@ public sealed class GunGame : Gamemode, IGameEventHandler<PlayerDeath>
 		Log.Info( $"Level {level + 1}/{WeaponProgression.Count}: {weaponName}" );
 	}
 
-	[DescriptionAttribute( "Gives a player the weapon for their current level" )]
+	[Description( "Gives a player the weapon for their current level" )]
 	private void GiveWeaponForLevel( PlayerController player, int level )
 	{
 		if ( !player.IsValid() ) return;
@@ -258,6 +258,6 @@ public sealed class GunGame : Gamemode, IGameEventHandler<PlayerDeath>
 		return playerWeaponLevels.TryGetValue( player, out var level ) ? level : 0;
 	}
 
-	[DescriptionAttribute( "Gets the total number of weapon levels" )]
+	[Description( "Gets the total number of weapon levels" )]
 	public int GetMaxLevel() => WeaponProgression.Count;
 }

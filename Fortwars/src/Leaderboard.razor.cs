@@ -48,7 +48,7 @@ public partial class Leaderboard : Panel
     // check if entry is my own entry
     public bool IsMe(Board2.Entry entry)
     {
-        return entry.SteamId == (long)Steam.SteamId;
+        return entry.SteamId == Steam.SteamId;
     }
 
     // check if current sort by is the same as the given one

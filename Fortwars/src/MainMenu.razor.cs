@@ -73,8 +73,7 @@ public partial class MainMenu : PanelComponent
 		while ( true )
 		{
 			Fetching = true;
-			var lobbies = await Networking.QueryLobbies();
-			Lobbies = lobbies;
+			Lobbies = await Networking.QueryLobbies();
 			Fetching = false;
 			await Task.DelayRealtimeSeconds( 5 );
 		}

@@ -21,9 +21,7 @@ public partial class MapSelector : Panel
 	{
 		base.OnAfterTreeRender( firstTime );
 
-		List<Option> options = new List<Option>();
-
-		options = ResourceLibrary.GetAll<GamemodeResource>().Select( x => new Option()
+		var options = ResourceLibrary.GetAll<GamemodeResource>().Select( x => new Option()
 		{
 			Title = x.GamemodeName,
 			Value = x

@@ -57,12 +57,12 @@ public partial class MapVoting : PanelComponent
 
 	public void AddGamemodeVote( GamemodeResource gamemode )
 	{
-		var GameSystem = Fortwars.GameSystem.GetGameSystem();
+		var gameSystem = GameSystem.GetGameSystem();
 		//Add a vote for the gamemode
-		if ( gamemode is null || !GameSystem.IsValid() ) return;
+		if ( gamemode is null || !gameSystem.IsValid() ) return;
 		if ( gamemode == VotedGamemode ) return;
 
-		GameSystem.VoteForGamemode( gamemode, VotedGamemode );
+		gameSystem.VoteForGamemode( gamemode, VotedGamemode );
 
 		VotedGamemode = gamemode;
 	}

@@ -30,10 +30,10 @@ public sealed class RollerMine : Component, Component.ICollisionListener,
 	{
 		// Spawns at the first Ballspawner found. Without one, or without a rigidbody, the ball
 		// stays where it was placed.
-		var worldPosition = Scene.GetAll<Ballspawner>()?.FirstOrDefault();
-		if ( worldPosition.IsValid() && Rigidbody.IsValid() )
+		var spawner = Scene.GetAll<Ballspawner>()?.FirstOrDefault();
+		if ( spawner.IsValid() && Rigidbody.IsValid() )
 		{
-			WorldPosition = worldPosition.WorldPosition;
+			WorldPosition = spawner.WorldPosition;
 			Rigidbody.MotionEnabled = true;
 		}
 		else
@@ -137,7 +137,7 @@ public sealed class RollerMine : Component, Component.ICollisionListener,
 	[Rpc.Owner]
 	public void ResetPosition()
 	{
-		var worldPosition = Scene.GetAll<Ballspawner>()?.FirstOrDefault();
+		var spawner = Scene.GetAll<Ballspawner>()?.FirstOrDefault();
 
 		// Releases every gravgun grab first, so no holder keeps dragging the ball away from spawn.
 		foreach ( var g in Scene.GetAll<Gravgun>() ?? Enumerable.Empty<Gravgun>() )
@@ -145,11 +145,11 @@ public sealed class RollerMine : Component, Component.ICollisionListener,
 			g.GrabEnd();
 		}
 
-		if ( worldPosition.IsValid() )
+		if ( spawner.IsValid() )
 		{
 			// Clearing interpolation makes the move to spawn a snap rather than a visible slide.
 			Transform.ClearInterpolation();
-			WorldPosition = worldPosition.WorldPosition;
+			WorldPosition = spawner.WorldPosition;
 			// Motion stays off after the move, and the timer and pending fields mark the ball as
 			// due to become dynamic again.
 			Rigidbody.MotionEnabled = false;

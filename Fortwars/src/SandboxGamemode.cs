@@ -30,12 +30,12 @@ public sealed class SandboxGamemode : Gamemode
 		// Game settings are changed only on the host and are expected to reach clients from there.
 		if ( IsHost )
 		{
-			var ent = GameSystem.GetGameSystem();
+			var gameSystem = GameSystem.GetGameSystem();
 
-			if ( ent.IsValid() )
+			if ( gameSystem.IsValid() )
 			{
-				ent.ClassicModels = false;
-				ent.CustomPropLimit = 100;
+				gameSystem.ClassicModels = false;
+				gameSystem.CustomPropLimit = 100;
 			}
 		}
 	}

@@ -157,19 +157,19 @@ public sealed class TDM : Gamemode
 		// Kills are summed per team, so with KillsToWin 10, teammates on 6 and 4 end the match.
 		// FirstOrDefault takes the first group in scene order when more than one team has reached
 		// the target.
-		var data = Scene.GetAll<PlayerController>()
+		var winners = Scene.GetAll<PlayerController>()
 			.GroupBy( x => x.TeamComponent?.Team )
 			.ToList()
 			.FirstOrDefault( x => x.Sum( y => y.Kills ) >= KillsToWin );
 
-		if ( data != null )
+		if ( winners != null )
 		{
 			// Key is null when the kill target is reached by players without a TeamComponent, and
 			// ToString on that null key returns an empty string.
-			var team = data.Key.ToString();
+			var team = winners.Key.ToString();
 
-			var kills = data.Sum( x => x.Kills );
-			WinningTeam = data.Key;
+			var kills = winners.Sum( x => x.Kills );
+			WinningTeam = winners.Key;
 
 			PopupHolder.BroadcastPopup( $"{team} wins with {kills} kills!", 5 );
 			return true;
@@ -280,8 +280,8 @@ public sealed class TDM : Gamemode
 
 
 			// FirstOrDefault can pass null to AddItem if no resource has this name.
-			x.AddItem( ResourceLibrary.GetAll<WeaponData>().FirstOrDefault( a => a.ResourceName == "propgun" ) );
-			x.AddItem( ResourceLibrary.GetAll<WeaponData>().FirstOrDefault( b => b.ResourceName == "physgun" ) );
+			x.AddItem( ResourceLibrary.GetAll<WeaponData>().FirstOrDefault( w => w.ResourceName == "propgun" ) );
+			x.AddItem( ResourceLibrary.GetAll<WeaponData>().FirstOrDefault( w => w.ResourceName == "physgun" ) );
 			x.OpenClassSelect();
 		});
 

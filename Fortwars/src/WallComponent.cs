@@ -47,9 +47,9 @@ public sealed class WallComponent : Component, IGameEventHandler<OnBuildMode>, I
                 comp.Enabled = enable;
             }
         }
-        foreach ( var obj in GameObject.Children) 
+        foreach ( var child in GameObject.Children) 
         {
-            obj.Enabled = enable;
+            child.Enabled = enable;
         }
     }
 }

@@ -239,8 +239,8 @@ public sealed partial class ZombieSurvival : Gamemode
 		_activeZombies.Clear();
 
 		// WaveTime itself grows, so the limit is cumulative: with defaults wave 1 gets 120s, wave
-		// 2 gets 130s. This overrides the NextState the state setter assigns after OnWaveStart
-		// returns? No: the setter assigns WaveTime after this call, so both values match.
+		// 2 gets 130s. The state setter assigns the same WaveTime to NextState again after this
+		// call returns.
 		WaveTime += WaveTimeIncrement;
 		NextState = WaveTime;
 		
